@@ -1,0 +1,102 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Input;
+using JallaTia.WpfClasses.GartevelMessageBox;
+using JallaTia.WpfClasses.Models;
+using JallaTia.WpfClasses.Services;
+using JallaTia.Classes;
+
+namespace JallaTia.WpfClasses.WindowPage
+{
+    /// <summary>
+    /// Interaction logic for winSetTellNumber.xaml
+    /// </summary>
+    public partial class winSetTellNumber : Window
+    {
+        /// <summary>
+        /// Shows the stored messenger number and turns a leading "0098" into a single "0" for
+        /// display.
+        /// </summary>
+        public winSetTellNumber()
+        {
+            InitializeComponent();
+
+            try
+            {
+                TelegramDbConfig telegramDbconfig = new TelegramDbConfig();
+                TelegramConfig telegramConfig = telegramDbconfig.LoadConfig();
+
+                if (telegramConfig != null)
+                {
+                    // A null PhoneNumber throws here, and the catch below only logs it.
+                    if (telegramConfig.PhoneNumber.StartsWith("0098"))
+                    {
+                        // For example, "0098123" becomes "0123": the four-character prefix is
+                        // dropped and replaced by "0".
+                        string number = "0" + telegramConfig.PhoneNumber.Substring(4);
+                        txbSelectTellNumber.Text = number;
+                    }
+                    else
+                    {
+                        txbSelectTellNumber.Text = telegramConfig.PhoneNumber;
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+
+                ClassExceptions.exception(ex);
+            }
+
+        }
+
+        /// <summary>
+        /// Any typed text containing a non-digit is rejected, so only 0-9 reach the box. Paste is
+        /// blocked separately in PreviewExecuted.
+        /// </summary>
+        private void txbSelectTellNumber_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        {
+            try
+            {
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(new object[0]), null, 46, "txbSelectTellNumber_PreviewTextInput");
+                Regex regex = new Regex("[^0-9]+");
+                e.Handled = regex.IsMatch(e.Text);
+            }
+            catch (Exception ex)
+            {
+
+                ClassExceptions.exception(ex);
+            }
+
+        }
+
+        private void BtnSave_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// Blocking clipboard commands keeps pasted text from skipping the digit filter.
+        /// </summary>
+        private void txbSelectTellNumber_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(new object[0]), null, 94, "txbSelectTellNumber_PreviewExecuted");
+
+                if (e.Command == ApplicationCommands.Copy ||
+                     e.Command == ApplicationCommands.Cut ||
+                     e.Command == ApplicationCommands.Paste)
+                {
+                    e.Handled = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                ClassExceptions.exception(ex);
+            }
+        }
+    }
+}
