@@ -1,5 +1,4 @@
 using JallaTia.WpfClasses.DatabaseManager;
-using JallaTia.WpfClasses.ModelDataBase;
 using JallaTia.WpfClasses.Services;
 using System;
 using System.IO;

@@ -467,7 +467,7 @@ namespace JallaTia.Classes
 
                     return res;
                 }
-                using (BackupManagerContext dbcon = new BackupManagerContext())
+                using (dbcon = new BackupManagerContext())
                 {
                     var res = dbcon.Task.FirstOrDefault(m => m.TaskID == taskId);
                     res.DatabaseList = dbcon.Databases.Where(p => p.TaskID == res.TaskID).Any() ? dbcon.Databases.Where(p => p.TaskID == res.TaskID).ToList() : new List<DatabaseModel>();

@@ -1,6 +1,4 @@
 using JallaTia.WpfClasses.GartevelMessageBox;
-using JallaTia.WpfClasses.Enums;
-using JallaTia.WpfClasses.Classes;
 using JallaTia.WpfClasses.Models;
 using JallaTia.WpfClasses.Services;
 

@@ -1,11 +1,7 @@
-using JallaTia.WpfClasses.ClassMongo;
 using System.IO;
 using System.Text;
-using JallaTia.WpfClasses.Connection_String;
 using JallaTia.WpfClasses.DatabaseManager;
-using JallaTia.WpfClasses.ModelDataBase;
 using JallaTia.WpfClasses.Services;
-using JallaTia.WpfClasses.Windows;
 using JallaTia.WpfClasses;
 
 

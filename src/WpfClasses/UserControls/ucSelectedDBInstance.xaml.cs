@@ -63,7 +63,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents(LogsDeveloperManagmentClass.Args());
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 66, "chkSendToserver_Checked");
                 if (new NetworkClass().IsConnectNetwork())
                 {
                     if (this._FreeVersionversion == true)
@@ -92,7 +92,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents(LogsDeveloperManagmentClass.Args());
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 95, "chkSendToserver_Unchecked");
                 chkSendToserver.IsChecked = false;
                 SendServer = false;
                 chkSendSMS.IsChecked = false;
@@ -159,7 +159,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents(LogsDeveloperManagmentClass.Args());
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 162, "chkSendToTelegram_Unchecked");
                 if (this._FreeVersionversion == true)
                 csGartevelMessageBox.Show(" .ابتدا از منوی تنظیمات،به تلگرام متصل شوید", "", MessageBoxButton.OK);
                 else
@@ -182,7 +182,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents(LogsDeveloperManagmentClass.Args());
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 185, "chkSendToEmail_Checked");
                 if (new NetworkClass().IsConnectNetwork())
                 {
                     if (this._FreeVersionversion == true)

@@ -20,8 +20,8 @@ namespace JallaTia.WpfClasses.WindowPage
     public partial class winShowWholeLog : Window
     {
         /// <summary>
-        /// Builds the history list through a new LogUIManager bound to this list box and stores it
-        /// in ConstantVariable.LogManager, replacing any manager set before. Failures go to
+        /// Builds the history list through a LogUIManager of its own bound to this list box, so the
+        /// main window's ConstantVariable.LogManager stays in place. Failures go to
         /// ClassExceptions and the window still opens.
         /// </summary>
         public winShowWholeLog()
@@ -33,9 +33,9 @@ namespace JallaTia.WpfClasses.WindowPage
                 List<HistoryModel> AllHistory = new List<HistoryModel>();
                 DatabaseServices DBServices = new DatabaseServices();
                 AllHistory = DBServices.GetAllLog();
-                ConstantVariable.LogManager = new LogUIManager(lsbHistory);
-                ConstantVariable.LogManager.AddAllLog(DBServices.GetAllLog());
-                lsbHistory = ConstantVariable.LogManager.lbMainLog;
+                var logManager = new LogUIManager(lsbHistory, null);
+                logManager.AddAllLog(DBServices.GetAllLog());
+                lsbHistory = logManager.lbMainLog;
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using JallaTia.Classes;
 using JallaTia.WpfClasses.GartevelMessageBox;
 using JallaTia.WpfClasses.MainWindow.ManagmentBackup;
-using JallaTia.WpfClasses.MainWindow.ManagmentBackup.dialog;
 using JallaTia.WpfClasses.Services;
 using DevExpress.Xpf.Core;
 using Newtonsoft.Json;
