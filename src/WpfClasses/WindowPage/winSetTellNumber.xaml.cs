@@ -41,6 +41,8 @@ namespace JallaTia.WpfClasses.WindowPage
                     {
                         txbSelectTellNumber.Text = telegramConfig.PhoneNumber;
                     }
+                    txbApiId.Text = telegramConfig.ApiId;
+                    txbHashCode.Text = telegramConfig.HashCode;
 
                 }
             }
@@ -72,9 +74,32 @@ namespace JallaTia.WpfClasses.WindowPage
 
         }
 
+        /// <summary>
+        /// Stores the number with the messenger's api id and hash code; a leading "0" is stored as
+        /// "0098", the reverse of what the constructor shows.
+        /// </summary>
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
-
+            try
+            {
+                var number = txbSelectTellNumber.Text.Trim();
+                if (string.IsNullOrEmpty(number))
+                {
+                    csGartevelMessageBox.Show("شماره تلفن همراه را وارد کنید", "", MessageBoxButton.OK);
+                    return;
+                }
+                if (number.StartsWith("0"))
+                {
+                    number = "0098" + number.Substring(1);
+                }
+                new TelegramDbConfig().SaveConfig(txbHashCode.Text.Trim(), txbApiId.Text.Trim(), number);
+                csGartevelMessageBox.Show("تنظیمات ذخیره شد", "", MessageBoxButton.OK);
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                ClassExceptions.exception(ex);
+            }
         }
 
         /// <summary>
