@@ -65,5 +65,10 @@ namespace DevExpress.Xpf.Grid
             text.SetBinding(TextBlock.TextProperty, new Binding(FieldName) { Mode = BindingMode.OneWay });
             return text;
         }
+
+        protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
+        {
+            return GenerateElement(cell, dataItem);
+        }
     }
 }
