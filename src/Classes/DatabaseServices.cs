@@ -591,14 +591,16 @@ namespace JallaTia.Classes
         public bool DeleteTask(int taskId)
         {
             // A missing task makes Remove throw, and the catch block turns that into false.
-            // Removing only the task row leaves any related database, destination and server rows
-            // as they are.
+            // The task's database and destination rows point at it, so they are removed with it in
+            // one save; its server row stays.
             try
             {
                 using (BackupManagerContext dbcon = new BackupManagerContext())
                 {
                     var res = dbcon.Task.FirstOrDefault(m => m.TaskID == taskId);
 
+                    dbcon.Databases.RemoveRange(dbcon.Databases.Where(m => m.TaskID == taskId));
+                    dbcon.Destination.RemoveRange(dbcon.Destination.Where(m => m.TaskID == taskId));
                     dbcon.Task.Remove(res);
                     dbcon.SaveChanges();
                     return true;
@@ -722,17 +724,14 @@ namespace JallaTia.Classes
                             if (desList.Count > 0)
                                 dbcon.Destination.AddRange(desList);
                         }
-                        // For app (non-SQL) backups, only the first stored destination row is
-                        // removed. The new destination's SelectedPath is also copied onto the task
-                        // as DestinationPathCredential.
+                        // For app (non-SQL) backups, all stored destination rows are removed.
+                        // The new destination's SelectedPath is also copied onto the task as
+                        // DestinationPathCredential.
                         if (DestinationPethGartevel6 != null && !IsBackupFromSql)
                         {
-                            var desRes = dbcon.Destination.FirstOrDefault(m => m.TaskID == taskId);
-                            if (desRes != null)
-                            {
-                                dbcon.Destination.Remove(desRes);
-                                dbcon.SaveChanges();
-                            }
+                            var desRes = dbcon.Destination.Where(m => m.TaskID == taskId).ToList();
+                            dbcon.Destination.RemoveRange(desRes);
+                            dbcon.SaveChanges();
                             taskModel.DestinationPathCredential = DestinationPethGartevel6.SelectedPath;
                             DestinationPethGartevel6.TaskID = taskId;
                             taskModel.DestinationPathBackupFromApp = DestinationPethGartevel6; ;

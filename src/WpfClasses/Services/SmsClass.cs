@@ -24,7 +24,7 @@ namespace JallaTia.WpfClasses.Services
 				using ( var myContext = new BackupManagerContext() )
 				{
 					var itemSmsConfig =
-						myContext.SmsConfig.FirstOrDefault(m => m.ReceiverPhoneNumber == phoneNumber);
+						myContext.SmsConfig.FirstOrDefault();
 					if ( itemSmsConfig == null )
 					{
 						//ذخیره شماره تلفن

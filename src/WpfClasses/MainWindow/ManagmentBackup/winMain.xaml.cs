@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using JallaTia.Classes;
@@ -46,6 +47,9 @@ namespace JallaTia.WpfClasses.MainWindow.ManagmentBackup
                     chkSystemShutDown.IsChecked = ConstantVariable.SystemShutDown;
                     chkDeleteOldBackup.IsChecked = ConstantVariable.DeleteOldBackup;
                 }
+                // EditSettingForIsSendSms stores the SMS flag on the first task row.
+                ConstantVariable.IsSendSms = new DatabaseServices().GetAllTasks()?.FirstOrDefault()?.IsSendSms == true;
+                chkIsSendSms.IsChecked = ConstantVariable.IsSendSms;
 
                 var user = new DatabaseServices().GetUserInfo();
                 if (user != null)
@@ -143,7 +147,9 @@ namespace JallaTia.WpfClasses.MainWindow.ManagmentBackup
                 var task = new DatabaseServices().SaveEmptyTask();
                 if (task != null)
                 {
-                    AddTaskTab(task.TaskTitle, new ucJobs(task.TaskID));
+                    var job = new ucJobs(task.TaskID);
+                    job.txbTaskName.Text = task.TaskTitle;
+                    AddTaskTab(task.TaskTitle, job);
                 }
             }
             catch (Exception ex)

@@ -677,7 +677,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                             var customMessage = new DatabaseServices().GetCustomMessage(this.TaskID);
                             var token = new DatabaseServices().GetToken(this.TaskID);
 
-                            isSendToServerGarteVel6 = new SendBackupManager().SendToServer(lstbackups, ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, true, customMessage, token);
+                            isSendToServerGarteVel6 = new SendBackupManager().SendToServer(lstbackups, ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, IsSendSms, customMessage, token);
                             if (isSendToServerGarteVel6)
                             {
                                 jobInfo.SendBackupToServer = SendBackupStatus.Succeded;
@@ -824,7 +824,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         var token = new DatabaseServices().GetToken(this.TaskID);
                         // Each channel gets only the backups whose database row had that channel
                         // ticked, so databases can go to different places.
-                        isSendToServer = new SendBackupManager().SendToServer(lstbackups.Where(y => y.SendToServer).ToList(), ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, true, customMessage, token);
+                        isSendToServer = new SendBackupManager().SendToServer(lstbackups.Where(y => y.SendToServer).ToList(), ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, IsSendSms, customMessage, token);
                         string text = "فایل پشتیبان را میتوانید از قسمت ضمیمه دانلود کنید";
                         isSendToEmail =new SendBackupManager().SendToEmail(text, lstbackups.Where(y => y.SendToEmail).ToList(), setting.SendReportToTelegram,jobInfo,true);
                         isSendToTelegram = new SendBackupManager().SendToTelegram(lstbackups.Where(y => y.SendToTelegram).Select(y => y.ZipPath).ToList(),true);
@@ -1313,7 +1313,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 			var destinationGartevel6Path = new DestinationModel
 			{
 				SelectedPath = txbDestinationGartevel6.Text.Trim().ToString(),
-				ServerName = txbServerName.Text.Trim().ToString(),
+				ServerName = txbServer.Text.Trim().ToString(),
 				UserName = txbUserName.Text.Trim().ToString(),
 				Password = txbPassword.Text.Trim().ToString()
 			};
