@@ -21,10 +21,10 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
     public partial class ucBackupList
     {
         /// <summary>
-        /// Every request in this control targets this base address with the same "Api/Reports4"
-        /// resource; only the HTTP method and parameters tell the calls apart.
+        /// Every request in this control targets the web service (ConstantVariable.UrlWeb) with the
+        /// same "Api/Reports4" resource; only the HTTP method and parameters tell the calls apart.
         /// </summary>
-        private const string BaseUri = "http://api.example/";
+        private static string BaseUri => ConstantVariable.UrlWeb;
 
         public ucBackupList()
         {
@@ -37,8 +37,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
         #region Load Data To Grids
         /// <summary>
         /// Requests the account header with IsUser set, from the same resource the backup list
-        /// uses; the constructor calls only LoadDataToGrids, so grdHeaderInformation is not filled
-        /// from here.
+        /// uses; LoadDataToGrids shows it in grdHeaderInformation.
         /// </summary>
         private BackupUserHeaderViewModel LoadHeader()
         {
@@ -83,6 +82,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
             // assigned again.
             grdBackupList.ItemsSource = null;
             grdBackupList.ItemsSource = items;
+            grdHeaderInformation.ItemsSource = new List<BackupUserHeaderViewModel> { LoadHeader() };
         }
 
         private void btnDelete_Click(object sender, RoutedEventArgs e)
