@@ -51,8 +51,17 @@ namespace JallaTia.WpfClasses.MainWindow.ManagmentBackup
                 ConstantVariable.IsSendSms = new DatabaseServices().GetAllTasks()?.FirstOrDefault()?.IsSendSms == true;
                 chkIsSendSms.IsChecked = ConstantVariable.IsSendSms;
 
+                // With no remembered user the sign-in window comes first; closing it closes the program.
                 var user = new DatabaseServices().GetUserInfo();
-                if (user != null)
+                if (user == null || !user.RememberMe)
+                {
+                    if (new winLogin() { Owner = this }.ShowDialog() != true)
+                    {
+                        Close();
+                        return;
+                    }
+                }
+                else
                 {
                     ConstantVariable.Email = user.Email;
                     ConstantVariable.UserID = user.UserId.ToString();
