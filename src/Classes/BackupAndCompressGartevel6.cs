@@ -59,6 +59,12 @@ namespace JallaTia.Classes
             var randNumber = GetRandomNumber();
             var destinationTempPath = Path.Combine(sourcePath, "TempData", randNumber);
 
+            // A leftover folder of an earlier run with the same number is emptied first, so none
+            // of its files go into this backup.
+            if (Directory.Exists(destinationTempPath))
+            {
+                Directory.Delete(destinationTempPath, true);
+            }
             if (!Directory.Exists(destinationTempPath))
             {
                 Directory.CreateDirectory(destinationTempPath);
@@ -108,6 +114,7 @@ namespace JallaTia.Classes
                 var messageTelegram = $@"فایل پشتیبان با نام {backupName} روی سیستم داخلی با موفقیت گرفته شد";
                 new Notification().SendToTelegram(messageTelegram,callFromUI);
             }
+            Directory.Delete(destinationTempPath, true);
             return zipPath + "\\" + backupName + "_" + randNumber + ".zip";
         }
 
@@ -143,6 +150,10 @@ namespace JallaTia.Classes
             if (ConstantVariable.IsSaveEventInService)
             {
                 new ServiceLogEvents().WriteEvent("قبل از ساخن پوشه موقت");
+            }
+            if (Directory.Exists(destinationTempPath))
+            {
+                Directory.Delete(destinationTempPath, true);
             }
             if (!Directory.Exists(destinationTempPath))
             {
@@ -308,6 +319,9 @@ namespace JallaTia.Classes
                         {
                             new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(callFromUI),e.Message + Environment.NewLine);
                         }
+                        // A data file left out would make an incomplete backup look whole, so the
+                        // backup fails.
+                        throw;
                     }
                 }
             }
@@ -324,6 +338,7 @@ namespace JallaTia.Classes
                 {
                     new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(callFromUI),ex.Message + Environment.NewLine);
                 }
+                throw;
             }
         }
 
@@ -357,9 +372,9 @@ namespace JallaTia.Classes
         {
             try
             {
-                if (File.Exists(path))
+                if (File.Exists(Path.Combine(path, backupName)))
                 {
-                    Directory.Delete(Path.Combine(path, backupName), true);
+                    File.Delete(Path.Combine(path, backupName));
                 }
                 else
                 {

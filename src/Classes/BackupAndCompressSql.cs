@@ -22,8 +22,8 @@ namespace JallaTia.Classes
 
         /// <summary>
         /// Returns one SendBackupModel per database of the task, or null if reading the task or
-        /// creating the temp folder throws. A database whose own backup fails adds a null entry to
-        /// the list instead.
+        /// creating the temp folder throws. A database whose own backup fails is left out of the
+        /// list, and the remaining databases are still backed up.
         /// </summary>
         public List<SendBackupModel> Create(int taskId, string backupDateTime, bool isSendMessageToTelegram, JobInfo jobInfo, bool callFromUI)
         {
@@ -140,10 +140,13 @@ namespace JallaTia.Classes
             List<SendBackupModel> backups = new List<SendBackupModel>();
             foreach (var item in taskInfo.DatabaseList)
             {
-                // BackupAndCompress returns null on failure, and the next line reads
-                // sendBackup.BackupName. A failed database therefore throws here and ends the loop
-                // for the remaining databases.
+                // BackupAndCompress returns null on failure (already reported); that database is
+                // skipped and the loop goes on with the remaining ones.
                 var sendBackup = BackupAndCompress(item, taskInfo.ServerInfo, destPath, backupDateTime,otherPaths,jobInfo,callFromUI);
+                if (sendBackup == null)
+                {
+                    continue;
+                }
                 backups.Add(sendBackup);
                 var messageTelegram = "فایل پشتیبان با نام " + sendBackup.BackupName +
                                       " روی سیستم داخلی با موفقیت گرفته شد";
@@ -196,6 +199,10 @@ namespace JallaTia.Classes
             foreach (var item in taskInfo.DatabaseList)
             {
                 var sendBackup = BackupAndCompress(item, taskInfo.ServerInfo, destPath, backupDateTime,otherPaths, jobInfo, callFromUI);
+                if (sendBackup == null)
+                {
+                    continue;
+                }
                 backups.Add(sendBackup);
                 // Added alongside the returned list so jobInfo keeps a running record of every
                 // backup made in this job.
@@ -273,14 +280,14 @@ namespace JallaTia.Classes
             string command = CreateBackupQuery(database.TitleDatabase, destinationPath, backupName);
             string connectionString = CreateConnectionString(infoConnection.ServerName, infoConnection.UserName,
                 infoConnection.Password);
-            // The SqlConnection is not disposed by the using block; only the command is disposed,
-            // and the connection is closed explicitly. If ExecuteNonQuery throws, the connection
-            // is left open until it is collected.
-            using (var cmd = new SqlCommand(command, new SqlConnection(connectionString)))
+            // Both the connection and the command are disposed, also when ExecuteNonQuery throws.
+            using (var connection = new SqlConnection(connectionString))
+            using (var cmd = new SqlCommand(command, connection))
             {
                 cmd.Connection.Open();
-                // The default 30-second CommandTimeout applies here, unlike the logging variant,
-                // which sets no timeout. Large databases can time out on this path.
+                // Zero means no timeout, as in the logging variant, so a large database is not
+                // cut off after the default 30 seconds.
+                cmd.CommandTimeout = 0;
                 cmd.ExecuteNonQuery();
                 cmd.Connection.Close();
             }
@@ -290,8 +297,9 @@ namespace JallaTia.Classes
             #region Create Zip File
 
             var zipPath = Path.Combine(destinationPath, Path.GetFileNameWithoutExtension(backupName) + ".zip");
-            // The source .bak file is left in TempData after zipping.
+            // The source .bak file is removed from TempData once it is zipped.
             new BackupZipFile().CreateZipFile(Path.Combine(destinationPath, backupName), zipPath);
+            File.Delete(Path.Combine(destinationPath, backupName));
             jobInfo.CreateBackupToTempPath = true;
 
             #endregion
@@ -360,8 +368,7 @@ namespace JallaTia.Classes
         #region BackupWithWriteEventLog
 
         /// <summary>
-        /// Same steps as BackupAndCompressWithoutLog, with progress events written and no command
-        /// timeout.
+        /// Same steps as BackupAndCompressWithoutLog, with progress events written.
         /// </summary>
         private SendBackupModel BackupAndCompressWithWriteEventServiceFile(DatabaseModel database, ServerModel infoConnection, string destinationPath,
              string backupDateTime, List<DestinationModel> otherPaths, JobInfo jobInfo, bool callFromUI)
@@ -393,7 +400,8 @@ namespace JallaTia.Classes
             {
                 serviceEventObject.WriteEvent("Connection is :", backupName);
             }
-            using (var cmd = new SqlCommand(command, new SqlConnection(connectionString)))
+            using (var connection = new SqlConnection(connectionString))
+            using (var cmd = new SqlCommand(command, connection))
             {
                 if (ConstantVariable.IsSaveEventInService)
                 {
@@ -424,11 +432,10 @@ namespace JallaTia.Classes
             {
                 serviceEventObject.WriteEvent("قبل از حذف فایل پشتیبان");
             }
+            File.Delete(Path.Combine(destinationPath, backupName));
             jobInfo.CreateBackupToTempPath = true;
             if (ConstantVariable.IsSaveEventInService)
             {
-                // This event is written even though no file is deleted; the .bak stays in
-                // TempData.
                 serviceEventObject.WriteEvent("Backup File Successfully Deleted");
             }
 
@@ -515,10 +522,14 @@ namespace JallaTia.Classes
 
         private string CreateConnectionString(string ServerName, string UserName, string Password)
         {
-            // Values are joined without quoting, so a ';' or '=' in any field changes the meaning
-            // of the connection string. Only SQL authentication is built.
-            return new StringBuilder("Data Source=").Append(ServerName).Append(";User ID=").Append(UserName)
-                .Append(";Password=").Append(Password).ToString();
+            // The builder quotes each value, so a ';' or '=' in a field stays part of it. Only SQL
+            // authentication is built.
+            return new SqlConnectionStringBuilder
+            {
+                DataSource = ServerName ?? "",
+                UserID = UserName ?? "",
+                Password = Password ?? ""
+            }.ConnectionString;
         }
     }
 }

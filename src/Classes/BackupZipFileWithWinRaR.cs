@@ -18,13 +18,16 @@ namespace JallaTia.Classes
             try
             {
                 var parameters = new StringBuilder();
-                // Arguments are space-joined without quotes, so a source path or backup name
-                // containing spaces is split into several arguments.
-                parameters.Append(gartevel6SourcePath).Append(" ").Append(BackupName).Append(" ").Append("57704");
+                // The source path and backup name are quoted, so a space in either stays inside
+                // its argument; a trailing backslash (a drive root) is doubled so that it does not
+                // escape the closing quote.
+                parameters.Append("\"").Append(gartevel6SourcePath.EndsWith("\\") ? gartevel6SourcePath + "\\" : gartevel6SourcePath).Append("\" \"").Append(BackupName).Append("\" ").Append("57704");
                 new ServiceLogEvents().WriteEvent("Command:" + parameters);
-                // Process.Start does not wait for the process to exit, so the next line's copy can
-                // run before the zip exists or while it is still being written.
-                Process.Start(Environment.CurrentDirectory + "\\" + "Compress" + "\\" + "back_gartevel.exe", parameters.ToString());
+                // The copy waits until the compressor has exited, so the zip is whole.
+                using (var compressProcess = Process.Start(Environment.CurrentDirectory + "\\" + "Compress" + "\\" + "back_gartevel.exe", parameters.ToString()))
+                {
+                    compressProcess.WaitForExit();
+                }
                 // No overwrite flag, so an existing file with the same name at the destination
                 // throws and makes the method return "".
                 File.Copy(Environment.CurrentDirectory + "\\" + BackupName + ".zip",

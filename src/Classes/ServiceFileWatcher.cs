@@ -20,7 +20,7 @@ namespace JallaTia.Classes
                     Directory.CreateDirectory(tempDictorayPath);
                 }
                 var fileName = "Watcher" + (Guid.NewGuid().GetHashCode()).ToString().Substring(0, 5) + ".wat";
-                File.Create(Path.Combine(tempDictorayPath, fileName));
+                File.Create(Path.Combine(tempDictorayPath, fileName)).Dispose();
             }
             catch (Exception ex)
             {
