@@ -38,14 +38,19 @@ namespace JallaTia.Tests
             File.WriteAllLines(ConstantVariable.PathLogText, new[]
             {
                 "1 - Address:      Method Name:IsValidServer       LineNumber:18    Message: _-_(login failed)-_-    All Arguments:(,System.String)   2026/12/13 09:00:00",
-                "2 - Address:      Method Name:Load       LineNumber:3    Message: _-_()-_-    All Arguments:()   2026/12/13 09:00:01"
+                "2 - Address:      Method Name:Load       LineNumber:3    Message: _-_()-_-    All Arguments:()   2026/12/13 09:00:01",
+                "3 - Address:      Method Name:Create       LineNumber:9    Message: _-_(Timeout expired.",
+                "The statement has been terminated.)-_-    All Arguments:()   2026/12/13 09:00:02",
+                "4 - Address:      Method Name:Send       LineNumber:5    Message: _-_(no route)-_-    All Arguments:()   2026/12/13 09:00:03"
             });
 
             var logs = LogsDeveloperManagmentClass.GetAllLogList();
 
-            Assert.Equal(2, logs.Item1.Count);
-            var error = Assert.Single(logs.Item2);
-            Assert.Contains("_-_(login failed)-_-", error);
+            Assert.Equal(5, logs.Item1.Count);
+            Assert.Equal(3, logs.Item2.Count);
+            Assert.Contains("_-_(login failed)-_-", logs.Item2[0]);
+            Assert.EndsWith("_-_(Timeout expired.", logs.Item2[1]);
+            Assert.Contains("_-_(no route)-_-", logs.Item2[2]);
         }
 
         [Fact]

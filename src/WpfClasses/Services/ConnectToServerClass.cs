@@ -23,14 +23,15 @@ namespace JallaTia.WpfClasses.Services
                 // The password is masked in the log call; only server and user name are recorded.
                 LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(ServerName, UserName, "***"), null, 18, "IsValidServer");
 
-                // Neither the connection nor the command is disposed, so a successful check leaves
-                // the connection open until collected.
+                // The connection is closed after the query, so a successful check gives it back
+                // to the pool.
                 SqlConnection DbConnection = new SqlConnection(connectionString);
                 DbConnection.Open();
 
                 SqlCommand cmdSql = new SqlCommand("select * from sysdatabases", DbConnection);
                 SqlDataReader sqlreader = cmdSql.ExecuteReader();
                 sqlreader.Close();
+                DbConnection.Close();
                 // Execution reaching here means the login and query succeeded; a failure would
                 // have thrown into the catch, which returns false.
                 if (sqlreader != null)

@@ -70,14 +70,17 @@ namespace JallaTia.WpfClasses.Services
             string documnetContents = string.Empty;
             try
             {
+                // No file yet means no entries yet.
+                if (!File.Exists(_fileName))
+                {
+                    return documnetContents;
+                }
                 StreamReader streamReader = new StreamReader(_fileName);
                 documnetContents = streamReader.ReadToEnd();
                 streamReader.Close();
             }
             catch (Exception ex)
             {
-                // A missing file also lands here, so the very first logged error shows a message
-                // box before the file is created.
                 MessageBox.Show(ex.Message);
                 documnetContents = string.Empty;
             }
@@ -102,14 +105,19 @@ namespace JallaTia.WpfClasses.Services
                 try
                 {
                     objList = (ExceptionList)DeserializeToObject(xmlBuffer);
-                    // If the existing file cannot be parsed, nothing is written and false is
-                    // returned; the new error is lost and the old file is kept as it is.
+                    // If the existing file cannot be parsed, a new log is started with this
+                    // error, so this and later errors are still written.
                     if (objList != null)
                     {
                         foreach (ExceptionList.Error error in objList.Exceptions)
                         {
                             exceptions.Add(error);
                         }
+                        exceptions.Add(newError);
+                        _Success = SerializeToXml(exceptions, exceptions.GetType());
+                    }
+                    else
+                    {
                         exceptions.Add(newError);
                         _Success = SerializeToXml(exceptions, exceptions.GetType());
                     }

@@ -143,9 +143,10 @@ namespace JallaTia.WpfClasses.Services
 
         /// <summary>
         /// Keeps a single settings row, fixed at EmailId 1, inserting it the first time and
-        /// overwriting it afterwards. The password is stored as given.
+        /// overwriting it afterwards. The password is stored as given. Returns false when the
+        /// save fails.
         /// </summary>
-        public void SaveOrEditConfig(string password, string sender, string receiver)
+        public bool SaveOrEditConfig(string password, string sender, string receiver)
         {
             try
             {
@@ -171,10 +172,12 @@ namespace JallaTia.WpfClasses.Services
                     }
                     DataContext.SaveChanges();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 LogsDeveloperManagmentClass.CreateLogEvents(ex.Message, LogsDeveloperManagmentClass.Args(), null, 176, "SaveOrEditConfig");
+                return false;
             }
         }
 

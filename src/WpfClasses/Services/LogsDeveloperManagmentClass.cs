@@ -42,7 +42,9 @@ namespace JallaTia.WpfClasses.Services
             if (!IsActiveCreateLogMethod)
             {
                 IsActiveCreateLogMethod = true;
-                foreach (var item in lstLog)
+                // A copy is walked, so an entry queued meanwhile (a nested or parallel call) does
+                // not break the loop; it stays queued for the next call.
+                foreach (var item in lstLog.ToList())
                 {
                     var ArgsType = "";
                     try
@@ -66,8 +68,8 @@ namespace JallaTia.WpfClasses.Services
                                 {
                                     sw.WriteLine("1" + " - " + "Address:" + item.pathClass + "      Method Name:" +
                                                  item.caller + "      LineNumber:" +
-                                                 item.lineNumber + "     Message: _-_(" + LogMessage + ")-_-    All Arguments:(" + ArgsType +
-                                                 ")   " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"));
+                                                 item.lineNumber + "     Message: _-_(" + item.logMessage + ")-_-    All Arguments:(" + ArgsType +
+                                                 ")   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
                             }
                             else
@@ -78,7 +80,7 @@ namespace JallaTia.WpfClasses.Services
                                     var Count = (countline.Count() + 1).ToString();
 
                                     sw.WriteLine(Count + " - " + "Address:" + item.pathClass + "      Method Name:" + item.caller + "       LineNumber:" + item.lineNumber + "    Message: _-_(" +
-                                                 item.logMessage + ")-_-    All Arguments:(" + ArgsType + ")   " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"));
+                                                 item.logMessage + ")-_-    All Arguments:(" + ArgsType + ")   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
                             }
                         }
@@ -136,7 +138,9 @@ namespace JallaTia.WpfClasses.Services
 						{
 							int p1 = item3.IndexOf("_-_(") + 4;
 							int p2 = item3.IndexOf(")-_-") - p1;
-							if (!string.IsNullOrEmpty(item3.ToString().Substring(p1, p2)))
+							// A line without the opening marker continues the message of the line
+							// before; one without the closing marker starts a message that goes on.
+							if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item3.ToString().Substring(p1, p2))))
 							{
 								listErrorLog.Add(item3);
 							}
@@ -151,7 +155,7 @@ namespace JallaTia.WpfClasses.Services
 					{
 						int p1 = item.IndexOf("_-_(") + 4;
 						int p2 = item.IndexOf(")-_-") - p1;
-						if (!string.IsNullOrEmpty(item.ToString().Substring(p1, p2)))
+						if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item.ToString().Substring(p1, p2))))
 						{
 							listErrorLog.Add(item);
 						}

@@ -44,6 +44,7 @@ namespace JallaTia.WpfClasses.Services
 						SelectedDatabase = SeletctOrUnselectAllInstance
 					});
 				reaedr.Close();
+				con.Close();
 
 				return lstIstantes;
 			}

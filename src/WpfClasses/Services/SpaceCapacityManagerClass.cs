@@ -35,7 +35,8 @@ namespace JallaTia.WpfClasses.Services
 				        result = result.Replace("/", ".");
                     }
 					var nPosition = result.IndexOf(".", System.StringComparison.Ordinal);
-					var value = result.Substring(0, nPosition);
+					// A whole number has no separator and is taken as it is.
+					var value = nPosition < 0 ? result : result.Substring(0, nPosition);
                     
                     ConstantVariable.ProcessBarValue = Convert.ToDouble(value);
                     return Convert.ToDouble(value);

@@ -58,11 +58,11 @@ namespace JallaTia.WpfClasses.WindowPage
             }
 
             // Save sends the same test mail first and stores the password and address only if it
-            // succeeds, so a failed send leaves the stored config unchanged.
+            // succeeds, so a failed send leaves the stored config unchanged; a failed store is
+            // reported as a failed save.
             bool result = emailClass.AllowLessSecureGmail(senderAddress, senderAddress, "BackupManager", "Check Valid Email Config From BackupManager Application.", txbPassword.Password);
-            if (result)
+            if (result && emailClass.SaveOrEditConfig(txbPassword.Password, senderAddress, senderAddress))
             {
-                emailClass.SaveOrEditConfig(txbPassword.Password, senderAddress, senderAddress);
                 csGartevelMessageBox.Show(" .ذخیره سازی موفقیت آمیز بود", "", MessageBoxButton.OK);
                 this.Close();
             }
