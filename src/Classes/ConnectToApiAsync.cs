@@ -223,13 +223,17 @@ namespace JallaTia.Classes
                 var fileContent = new ByteArrayContent(sendBackupObject.Backup.Data);
                 fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(sendBackupObject.Backup.MimeType);
                 formData.Add(fileContent, "zip", sendBackupObject.Backup.FileName);
-                // A new HttpClient is made for each upload and never disposed.
-                var response = await new HttpClient().PostAsync(ConstantVariable.UrlWeb + "/api/BackupUpload", formData);
-                // Calling .Result here blocks the thread inside an async method instead of
-                // awaiting the read.
-                string resultResponse = response.Content.ReadAsStringAsync().Result;
+                // The client, the form and the response are disposed once the answer is read.
+                using (var client = new HttpClient())
+                using (formData)
+                using (var response = await client.PostAsync(ConstantVariable.UrlWeb + "/api/BackupUpload", formData))
+                {
+                    // Calling .Result here blocks the thread inside an async method instead of
+                    // awaiting the read.
+                    string resultResponse = response.Content.ReadAsStringAsync().Result;
 
-                return resultResponse;
+                    return resultResponse;
+                }
             }
 
             return null;

@@ -831,10 +831,11 @@ namespace JallaTia.Classes
                     node.Attributes.Append(idAttr);
 
                     XmlAttribute dateAttr = xdoc.CreateAttribute("DateTimeCteate");
-                    // The first entry's time uses a fixed pattern with a 12-hour clock and an
-                    // AM/PM marker. Later entries use DateTime.ToString() with the current
-                    // culture. The readers parse both forms with DateTime.Parse.
-                    dateAttr.Value = CreateBackUpTime.ToString("yyyy/MM/dd hh:mm:ss tt");
+                    // The first entry's time uses a fixed pattern with a 24-hour clock, so a
+                    // culture without an AM/PM marker reads it back right. Later entries use
+                    // DateTime.ToString() with the current culture. The readers parse both forms
+                    // with DateTime.Parse.
+                    dateAttr.Value = CreateBackUpTime.ToString("yyyy/MM/dd HH:mm:ss");
                     node.Attributes.Append(dateAttr);
 
                     XmlAttribute StatusAttr = xdoc.CreateAttribute("Status");

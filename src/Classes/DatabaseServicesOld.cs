@@ -283,8 +283,9 @@ namespace JallaTia.Classes
             try
             {
 
+                // TaskID is stored as a number, so the ID text is compared as one.
                 var filter = Builders<TaskModel>.Filter
-                    .Eq("TaskID", taskId);
+                    .Eq("TaskID", Convert.ToInt32(taskId));
                 var col=Database.Current.GetCollection<TaskModel>("Task");
                 var job = col.Find(filter).FirstOrDefault();
                 // The schedule time is stored in UTC and converted to local time for display. This
@@ -306,12 +307,10 @@ namespace JallaTia.Classes
             try
             {
                 var filter = Builders<TaskModel>.Filter
-                    .Eq("TaskID", taskId);
+                    .Eq("TaskID", Convert.ToInt32(taskId));
                 var col=Database.Current.GetCollection<TaskModel>("Task");
-                // DeleteOne removes at most one matching document, and true is returned even when
-                // nothing matched.
-                col.DeleteOne(filter);
-                return true;
+                // DeleteOne removes at most one matching document; false when nothing matched.
+                return col.DeleteOne(filter).DeletedCount > 0;
             }
             catch (Exception ex)
             {
@@ -340,7 +339,7 @@ namespace JallaTia.Classes
                     return false;
                 }
                 var filter1 = Builders<TaskModel>.Filter
-                   .Eq("TaskID", taskId);
+                   .Eq("TaskID", Convert.ToInt32(taskId));
                 var col=Database.Current.GetCollection<TaskModel>("Task");
                 var resualt = col
                               .Find(filter1).FirstOrDefault();
@@ -350,7 +349,7 @@ namespace JallaTia.Classes
                     // caller must pass the full current state, not only the changed fields.
                     var update = Builders<TaskModel>.Update
                         .Set(y => y.TaskTitle, taskName)
-                        .Set("TaskID", taskId)
+                        .Set("TaskID", Convert.ToInt32(taskId))
                         .Set(y => y.IsBackupFromSql, IsBackupFromSql)
                         .Set(y=>y.ServerInfo, new ServerModel() { Password=password,UserName=userName,ServerName=serverName})
                         .Set(y => y.DatabaseList, databaseList)

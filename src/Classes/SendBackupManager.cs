@@ -41,9 +41,8 @@ namespace JallaTia.Classes
                             new ServiceLogEvents().WriteEvent("ارسال درخواست به سرور و گرفتن حجم باقیمانده");
                         }
                        // The API answer is multiplied by 1024 twice to compare it with byte
-                       // lengths, so an answer of 5 becomes 5,242,880 bytes. This value is read
-                       // once here and is not lowered as files go out, so every file in the loop
-                       // is checked against the space that was free before the first upload.
+                       // lengths, so an answer of 5 becomes 5,242,880 bytes. Each uploaded file's
+                       // size is taken off it, so the next file is checked against what is left.
                        var  remainSpaceOnCloud = (new ConnectToApi().GetRemainingSpaceUser(email))*1024*1024;
                         
 
@@ -85,9 +84,11 @@ namespace JallaTia.Classes
                                         new ServiceLogEvents().WriteEvent("Send File To Server", "email: " + email, "ZipPath : " + sendBackupModel.ZipPath, "BackupName : " + sendBackupModel.BackupName);
                                     }
 
-                                    // remainSpaceOnCloud is passed by value; the refreshed figure
-                                    // fetched inside SendBackupToServer never reaches this loop.
                                     sendBackupModel.SendToServer_Successfull = SendBackupToServer(email, sendBackupModel.ZipPath, sendBackupModel.BackupName, hash, remainSpaceOnCloud, isSendMessageToTelegram, callFromUI, IsSendSms, CustomMessage,Token);
+                                    if (sendBackupModel.SendToServer_Successfull)
+                                    {
+                                        remainSpaceOnCloud -= zipFileSize;
+                                    }
                                     // A record is added only when the job list is still empty, so
                                     // with several backups only the first one's server result is
                                     // stored in jobInfo; later files update just their own model.
@@ -122,17 +123,16 @@ namespace JallaTia.Classes
                                         // request to clear old backups; only a 200 answer is taken
                                         // as success.
                                         var response = clientCheck.Execute(request);
-                                        if (response.StatusCode == HttpStatusCode.OK)
+                                        // The retry runs only when the clear freed space, so a
+                                        // server that frees nothing ends in the warning below.
+                                        if (response.StatusCode == HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) * 1024 * 1024 > remainSpaceOnCloud)
                                         {
-                                            // After clearing, the whole list is sent again from
-                                            // the start, including files already uploaded in this
-                                            // loop. The recursive call's return value is ignored
-                                            // and the loop then goes on with the next file, so the
-                                            // final result comes from the Any check below. If the
-                                            // server keeps answering 200 without freeing space,
-                                            // the recursion does not end.
-                                            SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
-                                            
+                                            // After clearing, this file and the ones after it are
+                                            // sent again; the files before it are not. The loop
+                                            // then ends, and the final result comes from the Any
+                                            // check below.
+                                            SendToServer(backups.SkipWhile(m => m != sendBackupModel).ToList(), email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
+                                            break;
                                         }
                                         else
                                         {
@@ -177,13 +177,11 @@ namespace JallaTia.Classes
 
 
                                 var response = clientCheck.Execute(request);
-                                if (response.StatusCode == HttpStatusCode.OK)
+                                // As in the loop, the retry runs only when the clear freed space;
+                                // its result is the result of this call.
+                                if (response.StatusCode == HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) * 1024 * 1024 > remainSpaceOnCloud)
                                 {
-                                    // Unlike the branch inside the loop, the result of this retry
-                                    // is dropped and execution falls through to the final return
-                                    // false, so a successful retry still reports failure to the
-                                    // caller.
-                                    SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
+                                    return SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
                                 }
                                 else
                                 {
@@ -337,12 +335,10 @@ namespace JallaTia.Classes
                                 }
 
                                 item.SendToEmail_Successfull = false;
-                                if (jobInfo.SendDatabaseBackupModel.Count > 0)
+                                // A backup that has no record of its name yet, for example when
+                                // the cloud step recorded a different backup first, is added.
+                                if (jobInfo.SendDatabaseBackupModel.Exists(m => m.BackupName == item.BackupName))
                                 {
-                                    // Find returns null when no entry has this backup name, for
-                                    // example when the cloud step recorded a different backup
-                                    // first; the property access would then throw and end up in
-                                    // the catch below.
                                     jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == item.BackupName).SendToEmail = true;
                                     jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == item.BackupName).SendToEmail_Successfull = false;
                                 }
@@ -397,7 +393,7 @@ namespace JallaTia.Classes
                                     mail.Attachments.Remove(attachment);
 
                                     item.SendToEmail_Successfull = true;
-                                    if (jobInfo.SendDatabaseBackupModel.Count > 0)
+                                    if (jobInfo.SendDatabaseBackupModel.Exists(m => m.BackupName == item.BackupName))
                                     {
                                         jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == item.BackupName).SendToEmail = true;
                                         jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == item.BackupName).SendToEmail_Successfull = true;
@@ -459,11 +455,11 @@ namespace JallaTia.Classes
                         // the catch below turns that into a false result.
                         if (csSendFile.IsConnectToTelegram(telegramConfig.PhoneNumber, int.Parse(telegramConfig.ApiId), telegramConfig.HashCode) )
                         {
-                            // Paths are added outside the lock, so while another thread is
-                            // sending, these files may join its batch.
-                            csSendFile.lstPath.AddRange(zipPaths);
+                            // Paths are added inside the lock, so they never join another
+                            // thread's batch while it is sending.
                             lock (TelegramLock)
                             {
+                                csSendFile.lstPath.AddRange(zipPaths);
                                 if (ConstantVariable.IsSaveEventInService)
                                 {
                                     new ServiceLogEvents().WriteEvent("قبل از ارسال فایل به تلگرام");
