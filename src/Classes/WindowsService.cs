@@ -15,6 +15,12 @@ namespace JallaTia.Classes
     public class WindowsService
     {
         /// <summary>
+        /// How long each wait for the service (to start, to be removed, to be installed again)
+        /// lasts at most, so a service that never gets there does not hang the caller.
+        /// </summary>
+        private static readonly TimeSpan ServiceWait = TimeSpan.FromMinutes(2);
+
+        /// <summary>
         /// Appends one timestamped line per call. A failure to write is logged, never thrown, so
         /// callers' own error handling cannot fail here.
         /// </summary>
@@ -134,9 +140,10 @@ namespace JallaTia.Classes
             try
             {
                 const string serviceName = "GartevelBackup";
-                ServiceController sc = new ServiceController(serviceName);
-
-                return sc.Status;
+                using (ServiceController sc = new ServiceController(serviceName))
+                {
+                    return sc.Status;
+                }
             }
             catch (Exception ex)
             {
@@ -181,9 +188,9 @@ namespace JallaTia.Classes
                             sw.WriteLine(@"cd\");
                             sw.WriteLine("cd " + GetServiceFolder(true));
                             sw.WriteLine("BackupService.exe start");
-                            // Blocks with no timeout until the service reports Running, so a
-                            // service that never starts hangs the caller.
-                            scServices.WaitForStatus(ServiceControllerStatus.Running);
+                            // Waits at most ServiceWait for Running; a service that never starts
+                            // throws a timeout into the catch below.
+                            scServices.WaitForStatus(ServiceControllerStatus.Running, ServiceWait);
                             proc.StandardInput.Close();
                         }
                     }
@@ -206,7 +213,7 @@ namespace JallaTia.Classes
         }
 
         /// <summary>
-        /// Despite its name this uninstalls the service, then waits for it to stop. The
+        /// Despite its name this uninstalls the service, then waits for it to be removed. The
         /// ServiceController throws once the service is gone, and the catch reinstalls it and waits
         /// for it to reappear.
         /// </summary>
@@ -238,14 +245,19 @@ namespace JallaTia.Classes
                             sw.WriteLine(@"cd\");
                             sw.WriteLine("cd "+GetServiceFolder(true));
                             sw.WriteLine("BackupService.exe uninstall");
+                            var limit = DateTime.Now.Add(ServiceWait);
                             try
                             {
-                                // Polls once per second with no limit; Refresh is needed because
-                                // Status is cached.
-                                while (scServices.Status != ServiceControllerStatus.Stopped)
+                                // The uninstall stops the service and then removes it. Reading
+                                // Status throws once it is removed, which leads into the reinstall
+                                // below, so reaching Stopped does not end the wait; it ends after
+                                // ServiceWait if the service is never removed. Refresh is needed
+                                // because Status is cached.
+                                while (DateTime.Now < limit)
                                 {
                                     Thread.Sleep(1000);
                                     scServices.Refresh();
+                                    _ = scServices.Status;
                                 }
                             }
                             catch
@@ -253,9 +265,10 @@ namespace JallaTia.Classes
                                 try
                                 {
                                     sw.WriteLine("BackupService.exe install");
-                                    // Polling restarts only once the service name is registered
-                                    // again; this loop also has no limit.
-                                    while (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup") == null)
+                                    // Polling ends once the service name is registered again, or
+                                    // after ServiceWait.
+                                    limit = DateTime.Now.Add(ServiceWait);
+                                    while (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup") == null && DateTime.Now < limit)
                                     {
                                         Thread.Sleep(1000);
                                     }
@@ -263,11 +276,12 @@ namespace JallaTia.Classes
                                 catch
                                 {
                                     // If the reinstall wait throws, this falls back to waiting for
-                                    // the service to reach Running.
+                                    // the service to reach Running, for at most ServiceWait.
+                                    limit = DateTime.Now.Add(ServiceWait);
                                     ServiceController scServices2 = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
                                     if (scServices2 != null)
                                     {
-                                        while (scServices2.Status != ServiceControllerStatus.Running)
+                                        while (scServices2.Status != ServiceControllerStatus.Running && DateTime.Now < limit)
                                         {
                                             Thread.Sleep(1000);
                                             scServices2.Refresh();
@@ -323,14 +337,18 @@ namespace JallaTia.Classes
                             sw.WriteLine(@"cd\");
                             sw.WriteLine("cd " + GetServiceFolder(true));
                             sw.WriteLine("BackupService.exe uninstall");
+                            var limit = DateTime.Now.Add(ServiceWait);
                             try
                             {
                                 // A throw here means the uninstalled service no longer exists,
-                                // which is what leads into the reinstall branch.
-                                while (scServices.Status != ServiceControllerStatus.Stopped)
+                                // which is what leads into the reinstall branch. The service is
+                                // stopped before it is removed, so the wait goes on past Stopped,
+                                // for at most ServiceWait.
+                                while (DateTime.Now < limit)
                                 {
                                     Thread.Sleep(1000);
                                     scServices.Refresh();
+                                    _ = scServices.Status;
                                 }
                             }
                             catch
@@ -338,7 +356,8 @@ namespace JallaTia.Classes
                                 try
                                 {
                                     sw.WriteLine("BackupService.exe install");
-                                    while (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup") == null)
+                                    limit = DateTime.Now.Add(ServiceWait);
+                                    while (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup") == null && DateTime.Now < limit)
                                     {
                                         Thread.Sleep(1000);
                                     }
@@ -346,12 +365,12 @@ namespace JallaTia.Classes
                                     if (scServices2 != null)
                                     {
                                         sw.WriteLine("BackupService.exe start");
-                                        // Waits for StartPending first, then polls for Running; if
-                                        // the service has already passed StartPending, this call
-                                        // can block indefinitely.
-                                        scServices2.WaitForStatus(ServiceControllerStatus.StartPending);
+                                        // Waits at most ServiceWait for Running, which the service
+                                        // may reach without a poll seeing StartPending; a timeout
+                                        // throws into the fallback below.
+                                        scServices2.WaitForStatus(ServiceControllerStatus.Running, ServiceWait);
                                         scServices2.Refresh();
-                                        while (scServices2.Status != ServiceControllerStatus.Running)
+                                        while (scServices2.Status != ServiceControllerStatus.Running && DateTime.Now < limit)
                                         {
                                             Thread.Sleep(1000);
                                             scServices2.Refresh();
@@ -360,12 +379,13 @@ namespace JallaTia.Classes
                                 }
                                 catch
                                 {
-                                    // Falls back to waiting for Running if the reinstall or start
-                                    // steps throw.
+                                    // Falls back to waiting for Running, for at most ServiceWait,
+                                    // if the reinstall or start steps throw.
+                                    limit = DateTime.Now.Add(ServiceWait);
                                     ServiceController scServices2 = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
                                     if (scServices2 != null)
                                     {
-                                        while (scServices2.Status != ServiceControllerStatus.Running)
+                                        while (scServices2.Status != ServiceControllerStatus.Running && DateTime.Now < limit)
                                         {
                                             Thread.Sleep(1000);
                                             scServices2.Refresh();
