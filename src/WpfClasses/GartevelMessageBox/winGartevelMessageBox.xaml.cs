@@ -31,11 +31,11 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
             // Only the Content of Option is moved into the container, so Option itself is not
             // placed in this window.
             OptionContainerControl.Content = Option.Content;
-            // When b is false the moved content is disabled, so the user can view the settings but
-            // not change them. This cast expects that content to be a UserControl.
+            // When b is false the container, and with it the moved content of any kind, is
+            // disabled, so the user can view the settings but not change them.
             if (!b)
             {
-                (OptionContainerControl.Content as UserControl).IsEnabled = false;
+                OptionContainerControl.IsEnabled = false;
             }
             char[] dot = { '_' };
             string[] s = Option.Tag.ToString().Split(dot);

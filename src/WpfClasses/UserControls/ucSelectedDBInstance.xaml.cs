@@ -56,8 +56,8 @@ namespace JallaTia.WpfClasses.UserControls
         }
         /// <summary>
         /// SendServer becomes true only when the network is reachable, the edition is not free, and
-        /// ConstantVariable.GoldVersion is true. When refused, the box is not unchecked here, so
-        /// IsChecked can stay true while SendServer is false.
+        /// ConstantVariable.GoldVersion is true. When refused, the box is unchecked as well, so
+        /// IsChecked and SendServer stay in step.
         /// </summary>
         private void chkSendToserver_Checked(object sender, RoutedEventArgs e)
         {
@@ -67,9 +67,15 @@ namespace JallaTia.WpfClasses.UserControls
                 if (new NetworkClass().IsConnectNetwork())
                 {
                     if (this._FreeVersionversion == true)
+                    {
+                        chkSendToserver.IsChecked = false;
                         csGartevelMessageBox.Show("انتقال به سرور در نسخه برنزی ممکن نیست", "", MessageBoxButton.OK);
+                    }
                     else if (ConstantVariable.GoldVersion == false)
+                    {
+                        chkSendToserver.IsChecked = false;
                         csGartevelMessageBox.Show("انتقال به سرور در نسخه نقره ای ممکن نیست", "", MessageBoxButton.OK);
+                    }
                     else
                     {
                         chkSendToserver.IsChecked = true;
@@ -77,7 +83,10 @@ namespace JallaTia.WpfClasses.UserControls
                     }
                 }
                 else
+                {
+                    chkSendToserver.IsChecked = false;
                     csGartevelMessageBox.Show(" .دستگاه شما به اینترنت متصل نیست، لطفا تنظیمات اینترنت را بررسی کنید ", "", MessageBoxButton.OK);
+                }
             }
             catch (Exception ex)
             {
@@ -176,7 +185,7 @@ namespace JallaTia.WpfClasses.UserControls
 
         /// <summary>
         /// The email configuration must load (non-null) before SendEmail is set. The offline branch
-        /// shows a message but leaves the box as the user set it.
+        /// shows a message and unchecks the box, as the other refusals do.
         /// </summary>
         private void chkSendToEmail_Checked(object sender, RoutedEventArgs e)
         {
@@ -205,7 +214,10 @@ namespace JallaTia.WpfClasses.UserControls
 
                 }
                 else
+                {
+                    chkSendToEmail.IsChecked = false;
                     csGartevelMessageBox.Show(" دستگاه شما به اینترنت متصل نیست، لطفا تنظیمات اینترنت را بررسی کنید ", "", MessageBoxButton.OK);
+                }
             }
             catch (Exception ex)
             {
@@ -227,8 +239,8 @@ namespace JallaTia.WpfClasses.UserControls
         }
 
         /// <summary>
-        /// SMS depends on the server box's state, not on SendServer, so a checked but refused
-        /// server box still allows SMS.
+        /// SMS depends on the server box's state, which a refused server send unchecks, so SMS
+        /// needs a server send that was allowed.
         /// </summary>
         private void chkSendSMS_Checked(object sender, RoutedEventArgs e)
         {

@@ -135,7 +135,7 @@ namespace JallaTia.WpfClasses.UserControls
 
         /// <summary>
         /// IsValidHour tests the first digit times ten plus the new digit; for example, "1" then
-        /// "3" gives 10+3=13, which is rejected.
+        /// "3" gives 10+3=13, which is rejected: the box is cleared and takes "3" instead.
         /// </summary>
         private void txbHour_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
@@ -150,8 +150,9 @@ namespace JallaTia.WpfClasses.UserControls
                         // Throws on empty text; the catch logs it and the event stays handled.
                         int Num1 = int.Parse(((TextBox)sender).Text);
                         txbHour.Text = "";
+                        // The cleared box takes the typed digit as its first one.
                         if (returnTuple.Item2 + Num1 <= 12)
-                            e.Handled = true;
+                            e.Handled = false;
                     }
                 }
             }
@@ -178,7 +179,7 @@ namespace JallaTia.WpfClasses.UserControls
                         int Num1 = int.Parse(((TextBox)sender).Text);
                         txbMin.Text = "";
                         if (returnTuple.Item2 + Num1 <= 59)
-                            e.Handled = true;
+                            e.Handled = false;
                     }
                 }
             }

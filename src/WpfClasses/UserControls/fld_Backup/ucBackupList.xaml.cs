@@ -58,9 +58,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
             var client = new RestClient(BaseUri);
             var request = new RestRequest("Api/Reports4", Method.GET);
             request.AddParameter("email", ConstantVariable.Email);
-            var markers = JsonConvert.DeserializeObject<List<BackupViewModel>>(client.Execute(request).Content);
-            // A response body that deserializes to null makes this loop throw; the constructor
-            // does not catch it, while the click handlers do and hand it to ClassExceptions.
+            // An empty or unreachable answer deserializes to null and is shown as no backups.
+            var markers = JsonConvert.DeserializeObject<List<BackupViewModel>>(client.Execute(request).Content) ?? new List<BackupViewModel>();
             foreach (var item in markers)
             {
                 item.Row = i++;

@@ -581,6 +581,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                 {
                     selectedDatabases = new List<DatabaseModel>();
                 }
+                var lstDestionation = lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList();
                 
                 #endregion
 
@@ -772,8 +773,9 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         }
 
                         // The local archive is removed only after every channel has used it; with
-                        // DeleteTempData off it stays at the destination path.
-                        if (ConstantVariable.DeleteTempData)
+                        // DeleteTempData off it stays at the destination path. A failed backup
+                        // has no archive to remove.
+                        if (ConstantVariable.DeleteTempData && !string.IsNullOrEmpty(destinationFile))
                         {
                             File.Delete(destinationFile);
                         }
@@ -786,11 +788,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         bool isSendToEmail = false;
                         bool isSendToTelegram = false;
 
-						// This reads lsbAddress from inside Task.Run, which is a worker thread,
-						// unlike the other inputs, which were copied into locals before the task
-						// started.
-						var lstDestionation = lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList();
-
+						// lstDestionation was read from lsbAddress before the task started, like the
+						// other inputs, as the list box belongs to the UI thread.
 						new DatabaseServices().SaveLog(true,null,null,DateTime.Now, true, new List<SizeFileModel>(),selectedDatabases.Select(y=>y.TitleDatabase).ToList(),taskTitle,lstDestionation);
 
 						// The SQL path saves the server credentials held in the fields
@@ -1177,6 +1176,12 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 								Password = win.txtPassword.Text,
 							});
 						}
+						else
+						{
+							// Without credentials the share is not taken, and the boxes below
+							// keep the destination they had.
+							return;
+						}
 					}
 					else if (!string.IsNullOrEmpty(SelectPath))
 					{
@@ -1189,9 +1194,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					{
 						csGartevelMessageBox.Show("مسیر وارد شده نا معتبر می باشد","",MessageBoxButton.OK);
 					}
-					// The text box always shows the picked path, while the hidden server, user and
-					// password boxes take their values from the last entry in lsbAddress, which
-					// may be an earlier pick when credentials were cancelled.
+					// The text box shows the picked path, and the hidden server, user and password
+					// boxes take their values from the last entry in lsbAddress, which is this pick.
 					txbDestinationGartevel6.Text = SelectPath;
 					if (lsbAddress.Items.Count > 0)
 					{

@@ -71,7 +71,7 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinConnentServer
         {
             try
             {
-                if (!String.IsNullOrEmpty(txtServerName.Text) || !String.IsNullOrEmpty(txtUserName.Text) || !String.IsNullOrEmpty(txtPassword.Password))
+                if (!String.IsNullOrEmpty(txtServerName.Text) && !String.IsNullOrEmpty(txtUserName.Text) && !String.IsNullOrEmpty(txtPassword.Password))
                 {
                     ConnectToServerClass cts = new ConnectToServerClass();
                     if (cts.IsValidServer(txtServerName.Text, txtUserName.Text, txtPassword.Password))
