@@ -914,12 +914,12 @@ namespace JallaTia.Classes
                     {
                         var RootChild = xdoc.SelectNodes("//AllLog/Log"); // همه چایلد رووت
                         List<int> res = new List<int>();
-                        foreach (var item2 in RootChild)
+                        foreach (XmlNode item2 in RootChild)
                         {
                             // Every existing Log element must have an integer ID attribute. A
                             // missing or non-numeric ID throws, and the whole append is abandoned
                             // without saving.
-                            int RootID = int.Parse(((XmlNode)item2).Attributes["ID"].Value);
+                            int RootID = int.Parse(item2.Attributes["ID"].Value);
                             res.Add(RootID);
                         }
                         // The new ID is one above the highest existing ID, not the number of
@@ -1113,22 +1113,22 @@ namespace JallaTia.Classes
                 XmlDocument xdoc = new XmlDocument();
                 xdoc.Load(path);
                 var Allchild = xdoc.SelectNodes("//AllLog");
-                foreach (var item in Allchild)
+                foreach (XmlNode item in Allchild)
                 {
                     // Every child of AllLog is treated as a Log entry with ID, Status,
                     // DateTimeCteate and IsBackupFromSql attributes. Comments or whitespace nodes
                     // under the root would throw here.
-                    foreach (var item2 in ((XmlNode)item).ChildNodes)
+                    foreach (XmlNode item2 in item.ChildNodes)
                     {
                         HistoryModel his = new HistoryModel();
-                        his.HistoryID = int.Parse(((XmlNode)item2).Attributes["ID"].Value);
-                        his.Status =((XmlNode)item2).Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
-                        his.BackupDate = DateTime.Parse(((XmlNode)item2).Attributes["DateTimeCteate"].Value);
-                        if(!bool.Parse(((XmlNode)item2).Attributes["IsBackupFromSql"].Value))
+                        his.HistoryID = int.Parse(item2.Attributes["ID"].Value);
+                        his.Status =item2.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
+                        his.BackupDate = DateTime.Parse(item2.Attributes["DateTimeCteate"].Value);
+                        if(!bool.Parse(item2.Attributes["IsBackupFromSql"].Value))
                         {
                             his.Status = "Full App";
                         }
-                        else if(!bool.Parse(((XmlNode)item2).Attributes["IsBackupFromSql"].Value) && !bool.Parse(((XmlNode)item2).Attributes["Status"].Value))
+                        else if(!bool.Parse(item2.Attributes["IsBackupFromSql"].Value) && !bool.Parse(item2.Attributes["Status"].Value))
                         {
                             his.Status = "Error Sql";
                         }
@@ -1163,19 +1163,19 @@ namespace JallaTia.Classes
                 XmlDocument xdoc = new XmlDocument();
                 xdoc.Load(path);
                 var Allchild = xdoc.SelectNodes("//AllLog");
-                foreach (var item in Allchild)
+                foreach (XmlNode item in Allchild)
                 {
-                    foreach (var item2 in ((XmlNode)item).ChildNodes)
+                    foreach (XmlNode item2 in item.ChildNodes)
                     {
                         HistoryModel his = new HistoryModel();
-                        his.HistoryID = int.Parse(((XmlNode)item2).Attributes["ID"].Value);
-                        his.Status = ((XmlNode)item2).Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
-                        his.BackupDate = DateTime.Parse(((XmlNode)item2).Attributes["DateTimeCteate"].Value);
-                        if (!bool.Parse(((XmlNode)item2).Attributes["IsBackupFromSql"].Value))
+                        his.HistoryID = int.Parse(item2.Attributes["ID"].Value);
+                        his.Status = item2.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
+                        his.BackupDate = DateTime.Parse(item2.Attributes["DateTimeCteate"].Value);
+                        if (!bool.Parse(item2.Attributes["IsBackupFromSql"].Value))
                         {
                             his.Status = "Full App";
                         }
-                        else if (!bool.Parse(((XmlNode)item2).Attributes["IsBackupFromSql"].Value) && !bool.Parse(((XmlNode)item2).Attributes["Status"].Value))
+                        else if (!bool.Parse(item2.Attributes["IsBackupFromSql"].Value) && !bool.Parse(item2.Attributes["Status"].Value))
                         {
                             his.Status = "Error Sql";
                         }
@@ -1210,55 +1210,55 @@ namespace JallaTia.Classes
                 xdoc.Load(path);
 
                 var Allchild = xdoc.SelectNodes("//AllLog");
-                foreach (var item in Allchild)
+                foreach (XmlNode item in Allchild)
                 {
-                    foreach (var item2 in ((XmlNode)item).ChildNodes)
+                    foreach (XmlNode item2 in item.ChildNodes)
                     {
-                        if (((XmlNode)item2).Attributes["ID"].Value == LogId)
+                        if (item2.Attributes["ID"].Value == LogId)
                         {
-                            hist.CteateDate = DateTime.Parse(((XmlNode)item2).Attributes["DateTimeCteate"].Value);
-                            hist.Status = bool.Parse(((XmlNode)item2).Attributes["Status"].Value);
-                            hist.LogID = ((XmlNode)item2).Attributes["ID"].Value;
-                            hist.TaskName = ((XmlNode)item2).Attributes["TaskName"].Value;
-                            hist.IsBackupFromSql = bool.Parse(((XmlNode)item2).Attributes["IsBackupFromSql"].Value);
+                            hist.CteateDate = DateTime.Parse(item2.Attributes["DateTimeCteate"].Value);
+                            hist.Status = bool.Parse(item2.Attributes["Status"].Value);
+                            hist.LogID = item2.Attributes["ID"].Value;
+                            hist.TaskName = item2.Attributes["TaskName"].Value;
+                            hist.IsBackupFromSql = bool.Parse(item2.Attributes["IsBackupFromSql"].Value);
                             // Child elements are matched by name, so their order in the file does
                             // not matter. Unknown elements are ignored.
-                            foreach (var item3 in ((XmlNode)item2).ChildNodes)
+                            foreach (XmlNode item3 in item2.ChildNodes)
                             {
-                                if (((XmlNode)item3).Name == "Files")
+                                if (item3.Name == "Files")
                                 {
-                                    foreach (var item4 in ((XmlNode)item3).ChildNodes)
+                                    foreach (XmlNode item4 in item3.ChildNodes)
                                     {
                                         // The file size is read back as a long, matching the value
                                         // SaveLog wrote with ToString.
                                         hist.FileSizeAndNameList.Add(new SizeFileModel()
                                         {
-                                            FileName = ((XmlNode)item4).Attributes["Name"].Value,
-                                            SizeFile = long.Parse(((XmlNode)item4).Attributes["Size"].Value)
+                                            FileName = item4.Attributes["Name"].Value,
+                                            SizeFile = long.Parse(item4.Attributes["Size"].Value)
                                         });
                                     }
                                     continue;
                                 }
-                                else if (((XmlNode)item3).Name == "Databases")
+                                else if (item3.Name == "Databases")
                                 {
-                                    foreach (var item4 in ((XmlNode)item3).ChildNodes)
+                                    foreach (XmlNode item4 in item3.ChildNodes)
                                     {
-                                        hist.DatabaseNameList.Add(((XmlNode)item4).Attributes["DatabaseName"].Value);
+                                        hist.DatabaseNameList.Add(item4.Attributes["DatabaseName"].Value);
                                     }
                                     continue;
                                 }
-                                else if (((XmlNode)item3).Name == "Destination")
+                                else if (item3.Name == "Destination")
                                 {
-                                    foreach (var item4 in ((XmlNode)item3).ChildNodes)
+                                    foreach (XmlNode item4 in item3.ChildNodes)
                                     {
-                                        hist.PathFileList.Add(((XmlNode)item4).Attributes["Path"].Value);
+                                        hist.PathFileList.Add(item4.Attributes["Path"].Value);
                                     }
                                     continue;
                                 }
-                                else if (((XmlNode)item3).Name == "BackupFromDatFile")
+                                else if (item3.Name == "BackupFromDatFile")
                                 {
-                                    hist.DestinationPathAppBackup = ((XmlNode)item3).Attributes["DestinationPath"].Value;
-                                    hist.SourcePathAppBackup = ((XmlNode)item3).Attributes["SourcePath"].Value;
+                                    hist.DestinationPathAppBackup = item3.Attributes["DestinationPath"].Value;
+                                    hist.SourcePathAppBackup = item3.Attributes["SourcePath"].Value;
                                 }
                             }
 

@@ -23,10 +23,10 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
         public static System.Windows.MessageBoxResult Show(string messageBoxText, string caption = "", System.Windows.MessageBoxButton button = System.Windows.MessageBoxButton.OK)
         {
             rs = System.Windows.MessageBoxResult.None;
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 new winGartevelMessageBox(messageBoxText, caption, button).ShowDialog();
-            }));
+            });
             return rs;
         }
 

@@ -140,7 +140,7 @@ namespace JallaTia.WpfClasses.Services
 							int p2 = item3.IndexOf(")-_-") - p1;
 							// A line without the opening marker continues the message of the line
 							// before; one without the closing marker starts a message that goes on.
-							if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item3.ToString().Substring(p1, p2))))
+							if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item3.Substring(p1, p2))))
 							{
 								listErrorLog.Add(item3);
 							}
@@ -155,7 +155,7 @@ namespace JallaTia.WpfClasses.Services
 					{
 						int p1 = item.IndexOf("_-_(") + 4;
 						int p2 = item.IndexOf(")-_-") - p1;
-						if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item.ToString().Substring(p1, p2))))
+						if (p1 >= 4 && (p2 < 0 || !string.IsNullOrEmpty(item.Substring(p1, p2))))
 						{
 							listErrorLog.Add(item);
 						}

@@ -519,17 +519,17 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                 JobInfo jobInfo = new JobInfo();
                 #region تعریف متغیر 
 
-                var sourceGartevel6Path = txbPathGartevel6.Text.Trim().ToString();
+                var sourceGartevel6Path = txbPathGartevel6.Text.Trim();
                 var destinationGartevel6Path = new DestinationModel
                 {
-                    SelectedPath = txbDestinationGartevel6.Text.Trim().ToString(),
-                    ServerName = txbServer.Text.Trim().ToString(),
-                    UserName = txbUserName.Text.Trim().ToString(),
-                    Password = txbPassword.Text.Trim().ToString()
+                    SelectedPath = txbDestinationGartevel6.Text.Trim(),
+                    ServerName = txbServer.Text.Trim(),
+                    UserName = txbUserName.Text.Trim(),
+                    Password = txbPassword.Text.Trim()
                 };
                 jobInfo.BackupPath = destinationGartevel6Path.SelectedPath;
-                var taskTitle = txbTaskName.Text.Trim().ToString();
-                var nameserevr = txbServerName.Text.Trim().ToString();
+                var taskTitle = txbTaskName.Text.Trim();
+                var nameserevr = txbServerName.Text.Trim();
                 var chkIsBackupFromGartevel = ChkIsBackupFromGartevel.IsChecked;
                 if (chkIsBackupFromGartevel == true)
                 {
@@ -965,16 +965,16 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 
 				#region تعریف متغیر
 
-				var sourceGartevel6Path = txbPathGartevel6.Text.Trim().ToString();
+				var sourceGartevel6Path = txbPathGartevel6.Text.Trim();
 				var destinationGartevel6Path = new DestinationModel
 				{
-					SelectedPath = txbDestinationGartevel6.Text.Trim().ToString(),
-					ServerName = txbServer.Text.Trim().ToString(),
-					UserName = txbUserName.Text.Trim().ToString(),
-					Password = txbPassword.Text.Trim().ToString()
+					SelectedPath = txbDestinationGartevel6.Text.Trim(),
+					ServerName = txbServer.Text.Trim(),
+					UserName = txbUserName.Text.Trim(),
+					Password = txbPassword.Text.Trim()
 				};
-				var taskTitle = txbTaskName.Text.Trim().ToString();
-				var nameserevr = txbServerName.Text.Trim().ToString();
+				var taskTitle = txbTaskName.Text.Trim();
+				var nameserevr = txbServerName.Text.Trim();
 				var chkSendToServer = chkWouldYouWantSendTOServer.IsChecked;
 				var chkSendToTelegram = chkWouldYouWantSendTOTelegtram.IsChecked;
 				var chkSendToEmail = chkWouldYouWantSendTOEmail.IsChecked;
@@ -1313,16 +1313,16 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			#region تعریف متغیر
 
-			var sourceGartevel6Path = txbPathGartevel6.Text.Trim().ToString();
+			var sourceGartevel6Path = txbPathGartevel6.Text.Trim();
 			var destinationGartevel6Path = new DestinationModel
 			{
-				SelectedPath = txbDestinationGartevel6.Text.Trim().ToString(),
-				ServerName = txbServer.Text.Trim().ToString(),
-				UserName = txbUserName.Text.Trim().ToString(),
-				Password = txbPassword.Text.Trim().ToString()
+				SelectedPath = txbDestinationGartevel6.Text.Trim(),
+				ServerName = txbServer.Text.Trim(),
+				UserName = txbUserName.Text.Trim(),
+				Password = txbPassword.Text.Trim()
 			};
-			var taskTitle = txbTaskName.Text.Trim().ToString();
-			var nameserevr = txbServerName.Text.Trim().ToString();
+			var taskTitle = txbTaskName.Text.Trim();
+			var nameserevr = txbServerName.Text.Trim();
 			var chkSendToServer = chkWouldYouWantSendTOServer.IsChecked;
 			var chkSendToTelegram = chkWouldYouWantSendTOTelegtram.IsChecked;
 			var chkSendToEmail = chkWouldYouWantSendTOEmail.IsChecked;
