@@ -90,8 +90,7 @@ namespace JallaTia.Classes
                 var userName = destinationPath.UserName.Split('\\');
                 using (new CopyToNetwork(userName[0], userName[1], destinationPath.Password))
                 {
-                    var write =
-                        new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
+                    new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
                     File.Copy(Path.Combine(zipPath, backupName + "_" + randNumber + ".zip"),
                         Path.Combine(destinationPath?.SelectedPath, backupName + "_" + randNumber + ".zip"), true);
                     jobInfo.CopyBackupToOriginalPath = true;
@@ -101,8 +100,7 @@ namespace JallaTia.Classes
             {
                 using (new CopyToNetwork(destinationPath.ServerName, destinationPath.UserName, destinationPath.Password))
                 {
-                    var write =
-                        new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
+                    new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
                     File.Copy(Path.Combine(zipPath, backupName + "_" + randNumber + ".zip"),
                         Path.Combine(destinationPath?.SelectedPath, backupName + "_" + randNumber + ".zip"), true);
                     jobInfo.CopyBackupToOriginalPath = true;
@@ -207,8 +205,7 @@ namespace JallaTia.Classes
                 var userName = destinationPath.UserName.Split('\\');
                 using (new CopyToNetwork(userName[0], userName[1], destinationPath.Password))
                 {
-                    var write =
-                        new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
+                    new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
                     File.Copy(Path.Combine(zipPath, backupName + "_" + randNumber + ".zip"),
                         Path.Combine(destinationPath?.SelectedPath, backupName + "_" + randNumber + ".zip"), true);
                     jobInfo.CopyBackupToOriginalPath = true;
@@ -219,8 +216,7 @@ namespace JallaTia.Classes
                 new ServiceLogEvents().WriteEvent(destinationPath.ServerName, destinationPath.UserName, "********");
                 using (new CopyToNetwork(destinationPath.ServerName, destinationPath.UserName, destinationPath.Password))
                 {
-                    var write =
-                        new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
+                    new FileIOPermission(FileIOPermissionAccess.AllAccess, destinationPath.SelectedPath);
                     File.Copy(Path.Combine(zipPath, backupName + "_" + randNumber + ".zip"),
                         Path.Combine(destinationPath?.SelectedPath, backupName + "_" + randNumber + ".zip"), true);
                     jobInfo.CopyBackupToOriginalPath = true;

@@ -46,7 +46,7 @@ namespace JallaTia.Classes
 
                     // On success this is the loaded or newly created row. It is null only if
                     // creating the default row also failed.
-                    return res!=null? res:null;
+                    return res;
                 }
             }
             catch (Exception ex)
@@ -1050,11 +1050,9 @@ namespace JallaTia.Classes
                 }
                 if (!string.IsNullOrEmpty(maxHistoryID))
                 {
-                    var QUeryDbLog = xdoc.SelectNodes("//AllLog");
                     foreach (var item in RootChild)
                     {
-                        XmlNode rootNode = (XmlNode)item;
-                        foreach (XmlNode item2 in QUeryDbLog = xdoc.SelectNodes("//AllLog/Log"))
+                        foreach (XmlNode item2 in xdoc.SelectNodes("//AllLog/Log"))
                         {
                             if (item2.Attributes["ID"].Value == maxHistoryID)
                             {
@@ -1106,7 +1104,6 @@ namespace JallaTia.Classes
             {
 
 
-                var x = new List<HistoryModel>();
                 string path = ConstantVariable.PathDBLog;
                 if (!File.Exists(path))
                     return hist;
@@ -1156,7 +1153,6 @@ namespace JallaTia.Classes
             try
             {
 
-                var x = new List<HistoryModel>();
                 string path = ConstantVariable.PathDBLog;
                 if (!File.Exists(path))
                     return hist;

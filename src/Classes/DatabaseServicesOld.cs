@@ -40,8 +40,7 @@ namespace JallaTia.Classes
                 if(setting == null)
                 {
                     SaveSetting();
-                    var colNew=Database.Current.GetCollection<Setting>("Setting");
-                    setting=colNew.Find(filter).FirstOrDefault();
+                    setting=col.Find(filter).FirstOrDefault();
                 }
                 return setting;
             }
@@ -79,8 +78,7 @@ namespace JallaTia.Classes
                 {
                     var update = Builders<Setting>.Update.Set(y => y.SendReportToTelegram, sendReportToTelegram);
 
-                    var colUpdate=Database.Current.GetCollection<Setting>("Setting");
-                    colUpdate.UpdateOne(Builders<Setting>.Filter.Empty, update);
+                    col.UpdateOne(Builders<Setting>.Filter.Empty, update);
 
                 }
             }
@@ -105,8 +103,7 @@ namespace JallaTia.Classes
                 {
                     var update = Builders<Setting>.Update.Set(y => y.IsSavedLogs, isSevedLog);
 
-                    var colUpdate=Database.Current.GetCollection<Setting>("Setting");
-                    colUpdate.UpdateOne(Builders<Setting>.Filter.Empty, update);
+                    col.UpdateOne(Builders<Setting>.Filter.Empty, update);
 
                 }
             }
@@ -130,8 +127,7 @@ namespace JallaTia.Classes
                 {
                     var update = Builders<Setting>.Update.Set(y => y.DeleteTempData, DeleteData);
 
-                    var colUpdate = Database.Current.GetCollection<Setting>("Setting");
-                    colUpdate.UpdateOne(Builders<Setting>.Filter.Empty, update);
+                    col.UpdateOne(Builders<Setting>.Filter.Empty, update);
 
                 }
             }
@@ -210,13 +206,12 @@ namespace JallaTia.Classes
             try
             {
                 var filter = Builders<TaskModel>.Filter.Empty;
-                var col2 = Database.Current.GetCollection<TaskModel>("Task");
-                var results = col2.Find(filter).Any();
+                var col = Database.Current.GetCollection<TaskModel>("Task");
+                var results = col.Find(filter).Any();
                 // An empty collection has no maximum, and Max() would throw on an empty list, so
                 // the first task gets ID 1 directly.
                 if (results == false)
                     return 1;
-                var col = Database.Current.GetCollection<TaskModel>("Task");
                 // A new task ID is one more than the highest TaskID stored. For tasks 1, 2 and 7
                 // the next ID is 8. IDs freed by deletion are not reused unless they were the
                 // highest.
@@ -362,8 +357,7 @@ namespace JallaTia.Classes
                         .Set(y => y.ScheduleTime, ScheduleTime)
                         .Set(y => y.HasSchedule, HasSchedule)
                     .Set(y=>y.EditDate,DateTime.Now);
-                    var col2=Database.Current.GetCollection<TaskModel>("Task");
-                    col2.UpdateOne(filter1, update);
+                    col.UpdateOne(filter1, update);
 
                     // This runs only after the update succeeds. A task that was not found returns
                     // false without touching the watcher.
@@ -711,12 +705,10 @@ namespace JallaTia.Classes
                 XmlNodeList list = doc.SelectNodes("//AllLog");
                 foreach (XmlNode aaaa in list)
                 {
-                    var list_XmlNode = aaaa;
-
                     // Every child of AllLog is treated as a Log and must have ID, Status,
                     // DateTimeCteate and IsBackupFromSql attributes. A child without them throws,
                     // and the catch then returns only the entries read before it.
-                    foreach (XmlNode node in list_XmlNode.ChildNodes)
+                    foreach (XmlNode node in aaaa.ChildNodes)
                     {
                         HistoryModel Historylog = new HistoryModel();
                         Historylog.HistoryID = int.Parse(node.Attributes["ID"].Value);
@@ -762,9 +754,7 @@ namespace JallaTia.Classes
                 XmlNodeList list = doc.SelectNodes("//AllLog");
                 foreach (XmlNode aaaa in list)
                 {
-                    var list_XmlNode = aaaa;
-
-                    foreach (XmlNode node in list_XmlNode.ChildNodes)
+                    foreach (XmlNode node in aaaa.ChildNodes)
                     {
                         HistoryModel Historylog = new HistoryModel();
                         Historylog.HistoryID = int.Parse(node.Attributes["ID"].Value);
@@ -809,9 +799,7 @@ namespace JallaTia.Classes
                 XmlNodeList list = doc.SelectNodes("//AllLog");
                 foreach (XmlNode aaaa in list)
                 {
-                    var list_XmlNode = aaaa;
-
-                    foreach (XmlNode node in list_XmlNode.ChildNodes)
+                    foreach (XmlNode node in aaaa.ChildNodes)
                     {
 
                         // Only the Log whose ID text equals LogId fills the result. With no match,
@@ -900,14 +888,12 @@ namespace JallaTia.Classes
                                 .Set(y => y.RoleTitle, roleTitle) 
                                 .Set(y => y.UserId, userId);
 
-                    var col2 = Database.Current.GetCollection<UserModel>("User");
-                    col2.UpdateOne(filter, update);
+                    col.UpdateOne(filter, update);
 
                 }
                 else
                 {
-                    var col2 = Database.Current.GetCollection<UserModel>("User");
-                    col2.InsertOne(new UserModel()
+                    col.InsertOne(new UserModel()
                     {
                         Email=email,
                         UserId=userId,

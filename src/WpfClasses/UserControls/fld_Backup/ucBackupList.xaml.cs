@@ -30,7 +30,6 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
         {
             InitializeComponent();
             LoadDataToGrids();
-            return;
         }
 
 

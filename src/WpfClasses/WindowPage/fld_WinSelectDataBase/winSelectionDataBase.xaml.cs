@@ -66,9 +66,6 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase
             try
             {
                 lsbSelectDatabase.ItemsSource = new ShowInstancesDatabase().GetAllDatabaseInSqlServer(NameServer, UserName, Password, false);
-                foreach (var x in lsbSelectDatabase.ItemsSource)
-                {
-                }
             }
             catch (Exception ex)
             {
