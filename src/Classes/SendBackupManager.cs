@@ -321,7 +321,7 @@ namespace JallaTia.Classes
                             // 24,000,000 bytes (about 22.9 MiB) is the attachment cap used here.
                             // The first oversized file ends the method, so files after it are
                             // never mailed, while files before it may already have been sent.
-                            if (zipFileSize > 24000000L)
+                            if (zipFileSize > ConstantVariable.SendEmailFileMaxLength)
                             {
                                 if (ConstantVariable.IsSaveEventInService)
                                 {

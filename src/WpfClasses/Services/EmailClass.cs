@@ -152,11 +152,11 @@ namespace JallaTia.WpfClasses.Services
             {
                 using (var DataContext = new BackupManagerContext())
                 {
-                    var edit = DataContext.Email.FirstOrDefault(m => m.EmailId == 1); ;
+                    var edit = DataContext.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                     if (edit == null)
                     {
                         var item = new EmailModel();
-                        item.EmailId = 1;
+                        item.EmailId = ConstantVariable.EmailId;
                         item.Password = password;
                         item.ReceiverAddress = receiver;
                         item.SenderAddress = sender;
@@ -168,7 +168,7 @@ namespace JallaTia.WpfClasses.Services
                         edit.Password = password;
                         edit.ReceiverAddress = receiver;
                         // Resetting the key to the same value leaves the tracked row unchanged.
-                        edit.EmailId = 1;
+                        edit.EmailId = ConstantVariable.EmailId;
                     }
                     DataContext.SaveChanges();
                 }
@@ -189,7 +189,7 @@ namespace JallaTia.WpfClasses.Services
                 {
                     // The query runs before the context is disposed, so the entity returns
                     // detached. Null means no settings have been saved yet.
-                    return DataContext.Email.FirstOrDefault(m => m.EmailId == 1);
+                    return DataContext.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                 }
             }
             catch (Exception ex)
@@ -206,7 +206,7 @@ namespace JallaTia.WpfClasses.Services
                 using (var DataContext = new BackupManagerContext())
                 {
                     // With no row saved, Remove(null) throws, and the catch only logs it.
-                    var delete = DataContext.Email.FirstOrDefault(m => m.EmailId == 1);
+                    var delete = DataContext.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                     DataContext.Email.Remove(delete);
                     DataContext.SaveChanges();
                 }
