@@ -112,8 +112,8 @@ namespace JallaTia.Classes
         /// <summary>
         /// متد برای ویرایش وضیعت ذخیره سازی لاگ
         /// </summary>
-        /// <param name="isSevedLog"></param>
-        public void EditSettingSavedLog(bool isSevedLog)
+        /// <param name="isSavedLog"></param>
+        public void EditSettingSavedLog(bool isSavedLog)
 
         {
             try
@@ -123,7 +123,7 @@ namespace JallaTia.Classes
                     var settingObj = dbcon.Setting.FirstOrDefault();
                     if (settingObj != null)
                     {
-                        settingObj.IsSavedLogs = isSevedLog;
+                        settingObj.IsSavedLogs = isSavedLog;
                         dbcon.SaveChanges();
                     }
                 }
@@ -273,16 +273,16 @@ namespace JallaTia.Classes
             {
                 using (BackupManagerContext dbcon = new BackupManagerContext())
                 {
-                    Setting x = new Setting();
-                    x.SendReportToTelegram = false;
+                    Setting setting = new Setting();
+                    setting.SendReportToTelegram = false;
                     // The defaults are: keep logs, delete temporary data and delete old backups
                     // all on; Telegram reports and system shutdown off.
-                    x.IsSavedLogs = true;
-                    x.DeleteTempData = true;
-                    x.SystemShutDown = false;
-                    x.DeleteOldBackup = true;
+                    setting.IsSavedLogs = true;
+                    setting.DeleteTempData = true;
+                    setting.SystemShutDown = false;
+                    setting.DeleteOldBackup = true;
 
-                    dbcon.Setting.Add(x);
+                    dbcon.Setting.Add(setting);
                     dbcon.SaveChanges();
                 }
             }
@@ -625,7 +625,7 @@ namespace JallaTia.Classes
         /// <param name="databaseList"></param>
         /// <param name="AddressList"></param>
         /// <param name="SourcePathGartevel6"></param>
-        /// <param name="DestinationPethGartevel6"></param>
+        /// <param name="DestinationPathGartevel6"></param>
         /// <param name="SendToServer"></param>
         /// <param name="SendToEmail"></param>
         /// <param name="SendToTelegram"></param>
@@ -642,7 +642,7 @@ namespace JallaTia.Classes
                            List<DatabaseModel> databaseList,
                            List<DestinationModel> AddressList,
                            string SourcePathGartevel6,
-                           DestinationModel DestinationPethGartevel6,
+                           DestinationModel DestinationPathGartevel6,
                            bool SendToServer,
                            bool SendToEmail,
                            bool SendToTelegram,
@@ -660,7 +660,7 @@ namespace JallaTia.Classes
                 // real password never reaches that log.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(IsBackupFromSql, taskId, taskName, serverName, userName, "***", databaseList, AddressList, SourcePathGartevel6, DestinationPethGartevel6, SendToServer, HasSchedule, ScheduleTime), null);
+                    LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(IsBackupFromSql, taskId, taskName, serverName, userName, "***", databaseList, AddressList, SourcePathGartevel6, DestinationPathGartevel6, SendToServer, HasSchedule, ScheduleTime), null);
                 });
 
                 // A scheduled task must have a time. The check runs before any database work, so a
@@ -727,14 +727,14 @@ namespace JallaTia.Classes
                         // For app (non-SQL) backups, all stored destination rows are removed.
                         // The new destination's SelectedPath is also copied onto the task as
                         // DestinationPathCredential.
-                        if (DestinationPethGartevel6 != null && !IsBackupFromSql)
+                        if (DestinationPathGartevel6 != null && !IsBackupFromSql)
                         {
                             var desRes = dbcon.Destination.Where(m => m.TaskID == taskId).ToList();
                             dbcon.Destination.RemoveRange(desRes);
                             dbcon.SaveChanges();
-                            taskModel.DestinationPathCredential = DestinationPethGartevel6.SelectedPath;
-                            DestinationPethGartevel6.TaskID = taskId;
-                            taskModel.DestinationPathBackupFromApp = DestinationPethGartevel6; ;
+                            taskModel.DestinationPathCredential = DestinationPathGartevel6.SelectedPath;
+                            DestinationPathGartevel6.TaskID = taskId;
+                            taskModel.DestinationPathBackupFromApp = DestinationPathGartevel6;
                         }
 
                         taskModel.TaskTitle = taskName;
@@ -763,7 +763,7 @@ namespace JallaTia.Classes
                         // This line assigns the destination argument for every backup type,
                         // including null. It overrides the value set in the app-backup branch
                         // above and the one loaded by GetTask.
-                        taskModel.DestinationPathBackupFromApp = DestinationPethGartevel6;
+                        taskModel.DestinationPathBackupFromApp = DestinationPathGartevel6;
                         taskModel.ScheduleTime = ScheduleTime;
                         taskModel.HasSchedule = HasSchedule;
                         taskModel.EditDate = DateTime.Now;

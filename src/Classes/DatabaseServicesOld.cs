@@ -70,11 +70,11 @@ namespace JallaTia.Classes
             try
             {
                 var col=Database.Current.GetCollection<Setting>("Setting");
-                Setting chat = col.Find(Builders<Setting>.Filter.Empty)
+                Setting setting = col.Find(Builders<Setting>.Filter.Empty)
                             .FirstOrDefault();
                 // The update is applied only when a settings document exists. Without one, the
                 // call is a no-op, and the empty filter updates whichever document comes first.
-                if (chat != null)
+                if (setting != null)
                 {
                     var update = Builders<Setting>.Update.Set(y => y.SendReportToTelegram, sendReportToTelegram);
 
@@ -91,17 +91,17 @@ namespace JallaTia.Classes
                 }));
             }
         }
-        public void EditSettingSavedLog(bool isSevedLog)
+        public void EditSettingSavedLog(bool isSavedLog)
         {
             try
             {
                 var col=Database.Current.GetCollection<Setting>("Setting");
 
-                Setting chat = col.Find(Builders<Setting>.Filter.Empty)
+                Setting setting = col.Find(Builders<Setting>.Filter.Empty)
                             .FirstOrDefault();
-                if (chat != null)
+                if (setting != null)
                 {
-                    var update = Builders<Setting>.Update.Set(y => y.IsSavedLogs, isSevedLog);
+                    var update = Builders<Setting>.Update.Set(y => y.IsSavedLogs, isSavedLog);
 
                     col.UpdateOne(Builders<Setting>.Filter.Empty, update);
 
@@ -121,9 +121,9 @@ namespace JallaTia.Classes
             try
             {
                 var col=Database.Current.GetCollection<Setting>("Setting");
-                Setting chat = col.Find(Builders<Setting>.Filter.Empty)
+                Setting setting = col.Find(Builders<Setting>.Filter.Empty)
                             .FirstOrDefault();
-                if (chat != null)
+                if (setting != null)
                 {
                     var update = Builders<Setting>.Update.Set(y => y.DeleteTempData, DeleteData);
 
@@ -313,7 +313,7 @@ namespace JallaTia.Classes
                 return false;
             }
         }
-        public bool EditTask(bool IsBackupFromSql, string taskId, string taskName, string serverName, string userName, string password, List<DatabaseModel> databaseList, List<DestinationModel> AddressList,string SourcePathGartevel6, DestinationModel DestinationPethGartevel6,
+        public bool EditTask(bool IsBackupFromSql, string taskId, string taskName, string serverName, string userName, string password, List<DatabaseModel> databaseList, List<DestinationModel> AddressList,string SourcePathGartevel6, DestinationModel DestinationPathGartevel6,
             bool SendToServer, bool SendToEmail, bool SendToTelegram, bool HasSchedule, DateTime? ScheduleTime)
         {
             try
@@ -323,7 +323,7 @@ namespace JallaTia.Classes
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                 // The password is logged as asterisks, so the real value never reaches the
                 // developer log.
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(IsBackupFromSql, taskId, taskName, serverName, userName, "****", databaseList, AddressList, SourcePathGartevel6, DestinationPethGartevel6,
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(IsBackupFromSql, taskId, taskName, serverName, userName, "****", databaseList, AddressList, SourcePathGartevel6, DestinationPathGartevel6,
             SendToServer,HasSchedule,ScheduleTime), null, 279, "EditTask"); }));
                 // A scheduled task is refused without a time. This keeps FindScheduleBackup, which
                 // filters on both HasSchedule and a non-null ScheduleTime, from seeing
@@ -336,9 +336,9 @@ namespace JallaTia.Classes
                 var filter1 = Builders<TaskModel>.Filter
                    .Eq("TaskID", Convert.ToInt32(taskId));
                 var col=Database.Current.GetCollection<TaskModel>("Task");
-                var resualt = col
+                var result = col
                               .Find(filter1).FirstOrDefault();
-                if (resualt != null)
+                if (result != null)
                 {
                     // Every field is overwritten from the arguments, including null lists. A
                     // caller must pass the full current state, not only the changed fields.
@@ -353,7 +353,7 @@ namespace JallaTia.Classes
                         .Set(y => y.Gartevel6SendTOServer, SendToServer)
                         .Set(y => y.Gartevel6SendToTelegram, SendToTelegram)
                         .Set(y => y.SourcePathBackupFromApp, SourcePathGartevel6)
-                        .Set(y => y.DestinationPathBackupFromApp, DestinationPethGartevel6)
+                        .Set(y => y.DestinationPathBackupFromApp, DestinationPathGartevel6)
                         .Set(y => y.ScheduleTime, ScheduleTime)
                         .Set(y => y.HasSchedule, HasSchedule)
                     .Set(y=>y.EditDate,DateTime.Now);
@@ -497,7 +497,7 @@ namespace JallaTia.Classes
                     doc.Load(path);
                     // For each AllLog root found, a new Log is appended and the whole document is
                     // saved again. The file is rewritten in full on every run.
-                    foreach (XmlNode aaaa in doc.SelectNodes("//AllLog"))
+                    foreach (XmlNode allLogNode in doc.SelectNodes("//AllLog"))
                     {
                         var list_LogNode = doc.SelectNodes("//AllLog/Log");
                         List<int> list_id = new List<int>();
@@ -521,7 +521,7 @@ namespace JallaTia.Classes
 
                         //Create log
                         XmlNode parentNodeLog = doc.CreateElement("Log");
-                        aaaa.AppendChild(parentNodeLog);
+                        allLogNode.AppendChild(parentNodeLog);
 
                         XmlAttribute attr = doc.CreateAttribute("ID");
                         attr.Value = id.ToString();
@@ -634,17 +634,17 @@ namespace JallaTia.Classes
                 XmlDocument doc = new XmlDocument();
                 doc.Load(path);
                 XmlNodeList list = doc.SelectNodes("//AllLog");
-                foreach (XmlNode aaaa in list)
+                foreach (XmlNode allLogNode in list)
                 {
                     // The entry appended last is the last child of AllLog. SaveLog always appends,
                     // so the last child holds the most recent run. If there are several AllLog
                     // nodes, the last one visited wins.
-                    LastId = aaaa.LastChild.Attributes["ID"].Value;
+                    LastId = allLogNode.LastChild.Attributes["ID"].Value;
                 }
                 if (string.IsNullOrEmpty(LastId) == false)
                 {
                     var list_NodeList = doc.SelectNodes("//AllLog");
-                    foreach (XmlNode aaaa in list_NodeList)
+                    foreach (XmlNode allLogNode in list_NodeList)
                     {
                         foreach (XmlNode node in doc.SelectNodes("//AllLog/Log"))
                         {
@@ -703,12 +703,12 @@ namespace JallaTia.Classes
                 XmlDocument doc = new XmlDocument();
                 doc.Load(path);
                 XmlNodeList list = doc.SelectNodes("//AllLog");
-                foreach (XmlNode aaaa in list)
+                foreach (XmlNode allLogNode in list)
                 {
                     // Every child of AllLog is treated as a Log and must have ID, Status,
                     // DateTimeCteate and IsBackupFromSql attributes. A child without them throws,
                     // and the catch then returns only the entries read before it.
-                    foreach (XmlNode node in aaaa.ChildNodes)
+                    foreach (XmlNode node in allLogNode.ChildNodes)
                     {
                         HistoryModel Historylog = new HistoryModel();
                         Historylog.HistoryID = int.Parse(node.Attributes["ID"].Value);
@@ -752,9 +752,9 @@ namespace JallaTia.Classes
                 XmlDocument doc = new XmlDocument();
                 doc.Load(path);
                 XmlNodeList list = doc.SelectNodes("//AllLog");
-                foreach (XmlNode aaaa in list)
+                foreach (XmlNode allLogNode in list)
                 {
-                    foreach (XmlNode node in aaaa.ChildNodes)
+                    foreach (XmlNode node in allLogNode.ChildNodes)
                     {
                         HistoryModel Historylog = new HistoryModel();
                         Historylog.HistoryID = int.Parse(node.Attributes["ID"].Value);
@@ -797,9 +797,9 @@ namespace JallaTia.Classes
                 XmlDocument doc = new XmlDocument();
                 doc.Load(path);
                 XmlNodeList list = doc.SelectNodes("//AllLog");
-                foreach (XmlNode aaaa in list)
+                foreach (XmlNode allLogNode in list)
                 {
-                    foreach (XmlNode node in aaaa.ChildNodes)
+                    foreach (XmlNode node in allLogNode.ChildNodes)
                     {
 
                         // Only the Log whose ID text equals LogId fills the result. With no match,

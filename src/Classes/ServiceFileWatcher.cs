@@ -14,13 +14,13 @@ namespace JallaTia.Classes
         {
             try
             {
-                var tempDictorayPath = new WindowsService().GetServicePath(true) + "\\Watcher";
-                if (!Directory.Exists(tempDictorayPath))
+                var tempDirectoryPath = new WindowsService().GetServicePath(true) + "\\Watcher";
+                if (!Directory.Exists(tempDirectoryPath))
                 {
-                    Directory.CreateDirectory(tempDictorayPath);
+                    Directory.CreateDirectory(tempDirectoryPath);
                 }
                 var fileName = "Watcher" + (Guid.NewGuid().GetHashCode()).ToString().Substring(0, 5) + ".wat";
-                File.Create(Path.Combine(tempDictorayPath, fileName)).Dispose();
+                File.Create(Path.Combine(tempDirectoryPath, fileName)).Dispose();
             }
             catch (Exception ex)
             {

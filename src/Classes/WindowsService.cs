@@ -70,8 +70,8 @@ namespace JallaTia.Classes
                     wmiService.Get();
                     // PathName is the command line registered for the service; splitting on
                     // backslash gives the drive followed by folder names.
-                    var mo2Exe = wmiService["PathName"].ToString().Split('\\');
-                    path = mo2Exe[0].Substring(1, (mo2Exe[0].Length - 1));
+                    var pathParts = wmiService["PathName"].ToString().Split('\\');
+                    path = pathParts[0].Substring(1, (pathParts[0].Length - 1));
                 }
             }
             catch (Exception ex)
@@ -101,18 +101,18 @@ namespace JallaTia.Classes
                 using (var wmiService = new ManagementObject("Win32_Service.Name='" + serviceName + "'"))
                 {
                     wmiService.Get();
-                    var mo2Exe = wmiService["PathName"].ToString().Split('\\');
-                    for (int i = 1; i < mo2Exe.Length; i++)
+                    var pathParts = wmiService["PathName"].ToString().Split('\\');
+                    for (int i = 1; i < pathParts.Length; i++)
                     {
-                        if (!mo2Exe[i].Contains("BackupService.exe"))
+                        if (!pathParts[i].Contains("BackupService.exe"))
                         {
                             if (string.IsNullOrEmpty(path))
                             {
-                                path = mo2Exe[i];
+                                path = pathParts[i];
                             }
                             else
                             {
-                                path = path + @"\" + mo2Exe[i];
+                                path = path + @"\" + pathParts[i];
                             }
                         }
                     }

@@ -67,24 +67,24 @@ namespace JallaTia.WpfClasses.Services
 
         public string GetExceptionsInformation()
         {
-            string documnetContents = string.Empty;
+            string documentContents = string.Empty;
             try
             {
                 // No file yet means no entries yet.
                 if (!File.Exists(_fileName))
                 {
-                    return documnetContents;
+                    return documentContents;
                 }
                 StreamReader streamReader = new StreamReader(_fileName);
-                documnetContents = streamReader.ReadToEnd();
+                documentContents = streamReader.ReadToEnd();
                 streamReader.Close();
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                documnetContents = string.Empty;
+                documentContents = string.Empty;
             }
-            return documnetContents;
+            return documentContents;
         }
 
         /// <summary>

@@ -19,11 +19,11 @@ namespace JallaTia.WpfClasses.Services
 		/// <param name="ServerName">نام سرور</param>
 		/// <param name="UserName">یوزر</param>
 		/// <param name="Password">رمز کاربر</param>
-		/// <param name="SeletctOrUnselectAllInstance">همه با هم انتخاب یا هیچکدام انتخاب </param>
+		/// <param name="SelectOrUnselectAllInstance">همه با هم انتخاب یا هیچکدام انتخاب </param>
 		/// <returns>لیست نمونه های دیتابیس</returns>
-		public List<DatabaseModel> GetAllDatabaseInSqlServer( string ServerName, string UserName, string Password,bool SeletctOrUnselectAllInstance )
+		public List<DatabaseModel> GetAllDatabaseInSqlServer( string ServerName, string UserName, string Password,bool SelectOrUnselectAllInstance )
 		{
-			var lstIstantes = new List<DatabaseModel>();
+			var lstInstances = new List<DatabaseModel>();
 			try
 			{
 				var con = new SqlConnection(new SqlConnectionStringBuilder
@@ -33,27 +33,27 @@ namespace JallaTia.WpfClasses.Services
 					Password = Password ?? ""
 				}.ConnectionString);
 				con.Open();
-				var da = new SqlCommand("select * from sysdatabases", con);
+				var command = new SqlCommand("select * from sysdatabases", con);
 
-				var reaedr = da.ExecuteReader();
+				var reader = command.ExecuteReader();
 
-				while ( reaedr.Read() )
-					lstIstantes.Add(new DatabaseModel
+				while ( reader.Read() )
+					lstInstances.Add(new DatabaseModel
 					{
-						TitleDatabase = reaedr[0].ToString(),
-						SelectedDatabase = SeletctOrUnselectAllInstance
+						TitleDatabase = reader[0].ToString(),
+						SelectedDatabase = SelectOrUnselectAllInstance
 					});
-				reaedr.Close();
+				reader.Close();
 				con.Close();
 
-				return lstIstantes;
+				return lstInstances;
 			}
 			catch ( Exception exception )
 			{
 				ClassExceptions.exception(exception);
                 GartevelMessageBox.csGartevelMessageBox.Show(exception.Message);
 			}
-			return lstIstantes;
+			return lstInstances;
 		}
 	}
 }

@@ -24,9 +24,9 @@ namespace JallaTia.WpfClasses.WindowPage
             // txbYourEmail should hold only the text before '@'.
             string senderAddress = txbYourEmail.Text + EmailSecondPart.Text;
 
-            bool isEmailSyntexIsValid = emailClass.IsValid(senderAddress);
+            bool isEmailSyntaxValid = emailClass.IsValid(senderAddress);
 
-            if (!isEmailSyntexIsValid)
+            if (!isEmailSyntaxValid)
             {
                 MessageBox.Show("آدرس یکی از ایمیل ها درست نیست");
                 return;
@@ -49,9 +49,9 @@ namespace JallaTia.WpfClasses.WindowPage
             EmailClass emailClass = new EmailClass();
             string senderAddress = txbYourEmail.Text + EmailSecondPart.Text;
 
-            bool isEmailSyntexIsValid = emailClass.IsValid(senderAddress);
+            bool isEmailSyntaxValid = emailClass.IsValid(senderAddress);
 
-            if (!isEmailSyntexIsValid)
+            if (!isEmailSyntaxValid)
             {
                 csGartevelMessageBox.Show("آدرس یکی از ایمیل ها درست نیست", "", MessageBoxButton.OK);
                 return;

@@ -58,8 +58,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
             var request = new RestRequest("Api/Reports4", Method.GET);
             request.AddParameter("email", ConstantVariable.Email);
             // An empty or unreachable answer deserializes to null and is shown as no backups.
-            var markers = JsonConvert.DeserializeObject<List<BackupViewModel>>(client.Execute(request).Content) ?? new List<BackupViewModel>();
-            foreach (var item in markers)
+            var backups = JsonConvert.DeserializeObject<List<BackupViewModel>>(client.Execute(request).Content) ?? new List<BackupViewModel>();
+            foreach (var item in backups)
             {
                 item.Row = i++;
                 decimal filesize;
@@ -70,7 +70,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
                 item.FileSizeLong = filesize;
             }
 
-            return markers;
+            return backups;
         }
         public void LoadDataToGrids()
         {

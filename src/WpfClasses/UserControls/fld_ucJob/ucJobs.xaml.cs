@@ -69,21 +69,21 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		/// loading, so handlers fired while the fields are filled see its earlier value.
 		/// </summary>
 		public ucJobs(bool IsBackupfromsql, int _taskId, string servernameCon, string usernameCon, string passwordCon,
-			List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestionationPathAppBackup, string taskTitle, bool HasShedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram, bool sendReportToTelegram, bool isSendSMS)
+			List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestinationPathAppBackup, string taskTitle, bool HasSchedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram, bool sendReportToTelegram, bool isSendSMS)
 		{
 			this.InitializeComponent();
-			LoaducJobs(IsBackupfromsql, _taskId, servernameCon, usernameCon, passwordCon, DatabaseNames, DestinationName, SourcePathAppBackup, DestionationPathAppBackup, taskTitle, HasShedule, ScheduleTime, SendTOServer, SendToEmail, SendToTelegram, isSendSMS );
+			LoaducJobs(IsBackupfromsql, _taskId, servernameCon, usernameCon, passwordCon, DatabaseNames, DestinationName, SourcePathAppBackup, DestinationPathAppBackup, taskTitle, HasSchedule, ScheduleTime, SendTOServer, SendToEmail, SendToTelegram, isSendSMS );
 			ActiveStartEvent = true;
 		}
 
 		public void LoaducJobs(bool IsBackupfromsql, int _taskId, string servernameCon, string usernameCon, string passwordCon,
-			List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestionationPathAppBackup, string taskTitle, bool HasShedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram,bool IsSendSms)
+			List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestinationPathAppBackup, string taskTitle, bool HasSchedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram,bool IsSendSms)
 		{
 			try
 			{
 				// The password is replaced with asterisks before logging so it never reaches the
 				// log.
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(IsBackupfromsql, _taskId, servernameCon, usernameCon, "****", DatabaseNames, DestinationName, SourcePathAppBackup, DestionationPathAppBackup, taskTitle, HasShedule, ScheduleTime, SendTOServer), null, 69, "LoaducJobs");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(IsBackupfromsql, _taskId, servernameCon, usernameCon, "****", DatabaseNames, DestinationName, SourcePathAppBackup, DestinationPathAppBackup, taskTitle, HasSchedule, ScheduleTime, SendTOServer), null, 69, "LoaducJobs");
 				TaskID = _taskId;
 				if (IsBackupfromsql)
 				{
@@ -100,7 +100,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					lstSelectedDatabase = DatabaseNames?.Select(x=>x.TitleDatabase).ToList();
 					lsbAddress.ItemsSource = null;
 
-					chkUseSchedule.IsChecked = HasShedule;
+					chkUseSchedule.IsChecked = HasSchedule;
 					TimeControl.SetTime(ScheduleTime);
 
 					if (DestinationName != null)
@@ -143,7 +143,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					grdSelectDatabase.Visibility = Visibility.Collapsed;
 					grdSelectPath.Visibility = Visibility.Collapsed;
 
-					txbDestinationGartevel6.Text = DestionationPathAppBackup?.SelectedPath;
+					txbDestinationGartevel6.Text = DestinationPathAppBackup?.SelectedPath;
 			
 					txbPathGartevel6.Text = SourcePathAppBackup;
 					// Ticking the checkbox raises ChkIsBackupFromGartevel_Checked, which may save
@@ -173,7 +173,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					}
 
 					txbTaskName.Text = taskTitle;
-					chkUseSchedule.IsChecked = HasShedule;
+					chkUseSchedule.IsChecked = HasSchedule;
 					TimeControl.SetTime(ScheduleTime);
 					
 				}
@@ -353,23 +353,23 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				FolderBrowserDialogEx F = new FolderBrowserDialogEx();
-				F.Description = "انتخاب مسیر :";
-				F.ShowNewFolderButton = true;
-				F.ShowEditBox = true;
-				F.ShowFullPathInEditBox = true;
-				F.RootFolder = Environment.SpecialFolder.MyComputer;
+				FolderBrowserDialogEx folderDialog = new FolderBrowserDialogEx();
+				folderDialog.Description = "انتخاب مسیر :";
+				folderDialog.ShowNewFolderButton = true;
+				folderDialog.ShowEditBox = true;
+				folderDialog.ShowFullPathInEditBox = true;
+				folderDialog.RootFolder = Environment.SpecialFolder.MyComputer;
 
 				// Cleared first so a cancelled dialog does not leave an earlier path behind.
 				SelectPath = null;
-				if (F.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
-					SelectPath = F.SelectedPath;
+					SelectPath = folderDialog.SelectedPath;
 					
 					var win = new WinCredentialManagement();
 					// For a share path, the destination is added only if the credential window
 					// finishes; cancelling it adds nothing.
-					if (F.SelectedPath.StartsWith("\\"))
+					if (folderDialog.SelectedPath.StartsWith("\\"))
 					{
 						win.ShowDialog();
 						if (win.Completed)
@@ -377,7 +377,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 							lsbAddress.Items.Add(new DestinationModel()
 							{
 								SelectedPath = SelectPath,
-								ServerName = F.SelectedPath.Substring(2, F.SelectedPath.Substring(2).IndexOf('\\')),
+								ServerName = folderDialog.SelectedPath.Substring(2, folderDialog.SelectedPath.Substring(2).IndexOf('\\')),
 								UserName = win.txtUserName.Text,
 								Password = win.txtPassword.Text,
 							});
@@ -529,7 +529,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                 };
                 jobInfo.BackupPath = destinationGartevel6Path.SelectedPath;
                 var taskTitle = txbTaskName.Text.Trim();
-                var nameserevr = txbServerName.Text.Trim();
+                var serverName = txbServerName.Text.Trim();
                 var chkIsBackupFromGartevel = ChkIsBackupFromGartevel.IsChecked;
                 if (chkIsBackupFromGartevel == true)
                 {
@@ -581,7 +581,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                 {
                     selectedDatabases = new List<DatabaseModel>();
                 }
-                var lstDestionation = lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList();
+                var lstDestination = lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList();
                 
                 #endregion
 
@@ -599,7 +599,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                 }
                 else
                 {
-                    if (string.IsNullOrEmpty(nameserevr) || this.lstAllInstance.Items.Count == 0 || this.lsbAddress.Items.Count == 0)
+                    if (string.IsNullOrEmpty(serverName) || this.lstAllInstance.Items.Count == 0 || this.lsbAddress.Items.Count == 0)
                     {
                         csGartevelMessageBox.Show(" .یرای گرفتن فایل پشتیبان باید تمام موارد زیر را وارد کنید", "", MessageBoxButton.OK);
                         return;
@@ -624,9 +624,9 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                     if (chkIsBackupFromGartevel.GetValueOrDefault())
                     {
 
-                        bool isSendToServerGarteVel6 = false;
+                        bool isSendToServerGartevel6 = false;
                         bool isSendToEmailGartevel6 = false;
-                        bool isSendToTelegramsan6 = false;
+                        bool isSendToTelegramGartevel6 = false;
                         // The log entry and the saved task are written before the backup starts,
                         // so the stored task reflects the current form even if the backup then
                         // fails.
@@ -678,8 +678,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                             var customMessage = new DatabaseServices().GetCustomMessage(this.TaskID);
                             var token = new DatabaseServices().GetToken(this.TaskID);
 
-                            isSendToServerGarteVel6 = new SendBackupManager().SendToServer(lstbackups, ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, IsSendSms, customMessage, token);
-                            if (isSendToServerGarteVel6)
+                            isSendToServerGartevel6 = new SendBackupManager().SendToServer(lstbackups, ConstantVariable.Email,setting.SendReportToTelegram,jobInfo,true, IsSendSms, customMessage, token);
+                            if (isSendToServerGartevel6)
                             {
                                 jobInfo.SendBackupToServer = SendBackupStatus.Succeded;
                             }
@@ -707,8 +707,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         if (chkSendToTelegram==true)
                         {
                             jobInfo.SendBackupToTelegram = SendBackupStatus.Process;
-                            isSendToTelegramsan6 = new SendBackupManager().SendToTelegram(new List<string>() { destinationFile }, true);
-                            if (isSendToTelegramsan6)
+                            isSendToTelegramGartevel6 = new SendBackupManager().SendToTelegram(new List<string>() { destinationFile }, true);
+                            if (isSendToTelegramGartevel6)
                             {
                                 jobInfo.SendBackupToTelegram = SendBackupStatus.Succeded;
                             }
@@ -721,7 +721,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         // or failing channel never holds back the others.
                         if (chkSendToServer==true)
                         {
-                            if (!isSendToServerGarteVel6)
+                            if (!isSendToServerGartevel6)
                             {
                                 Dispatcher.Invoke(() =>
                                 {
@@ -754,7 +754,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         if (chkSendToTelegram==true)
                         {
 
-                            if (!isSendToTelegramsan6)
+                            if (!isSendToTelegramGartevel6)
                             {
                                 Dispatcher.Invoke(() =>
                                 {
@@ -788,14 +788,14 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         bool isSendToEmail = false;
                         bool isSendToTelegram = false;
 
-						// lstDestionation was read from lsbAddress before the task started, like the
+						// lstDestination was read from lsbAddress before the task started, like the
 						// other inputs, as the list box belongs to the UI thread.
-						new DatabaseServices().SaveLog(true,null,null,DateTime.Now, true, new List<SizeFileModel>(),selectedDatabases.Select(y=>y.TitleDatabase).ToList(),taskTitle,lstDestionation);
+						new DatabaseServices().SaveLog(true,null,null,DateTime.Now, true, new List<SizeFileModel>(),selectedDatabases.Select(y=>y.TitleDatabase).ToList(),taskTitle,lstDestination);
 
 						// The SQL path saves the server credentials held in the fields
 						// (NameServer, UserName, Password), not the text boxes, and clears every
 						// app-data setting.
-						new DatabaseServices().EditTask(chkIsBackupFromGartevel == false, this.TaskID, taskTitle, this.NameServer, this.UserName, this.Password, selectedDatabases, lstDestionation,
+						new DatabaseServices().EditTask(chkIsBackupFromGartevel == false, this.TaskID, taskTitle, this.NameServer, this.UserName, this.Password, selectedDatabases, lstDestination,
                             string.Empty, new DestinationModel(), false, false, false, chkSchedule==true, TimeControl.GetTime(), isSendSms);
 
 
@@ -974,7 +974,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					Password = txbPassword.Text.Trim()
 				};
 				var taskTitle = txbTaskName.Text.Trim();
-				var nameserevr = txbServerName.Text.Trim();
+				var serverName = txbServerName.Text.Trim();
 				var chkSendToServer = chkWouldYouWantSendTOServer.IsChecked;
 				var chkSendToTelegram = chkWouldYouWantSendTOTelegtram.IsChecked;
 				var chkSendToEmail = chkWouldYouWantSendTOEmail.IsChecked;
@@ -1021,7 +1021,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 
 				#region تعریف متغیر نهایی
 				List<DatabaseModel> selectedDatabases = null;
-				List<DestinationModel> lstDestionation = null;
+				List<DestinationModel> lstDestination = null;
 
 					if (this.lstAllInstance.Items.Count > 0)
 					{
@@ -1039,7 +1039,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 						selectedDatabases = new List<DatabaseModel>();
 					}
 				
-				lstDestionation = lsbAddress.Items.Count > 0 ? lsbAddress.Items.Cast<DestinationModel>().ToList() : new List<DestinationModel>();
+				lstDestination = lsbAddress.Items.Count > 0 ? lsbAddress.Items.Cast<DestinationModel>().ToList() : new List<DestinationModel>();
 
 
 				#endregion
@@ -1056,7 +1056,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 				}
 				else
 				{
-					if (string.IsNullOrEmpty(nameserevr) || this.lstAllInstance.Items.Count == 0 || this.lsbAddress.Items.Count == 0)
+					if (string.IsNullOrEmpty(serverName) || this.lstAllInstance.Items.Count == 0 || this.lsbAddress.Items.Count == 0)
 					{
 						csGartevelMessageBox.Show(" .یرای گرفتن فایل پشتیبان باید تمام موارد زیر را وارد کنید", "", MessageBoxButton.OK);
 						return;
@@ -1080,7 +1080,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 				{
 					// The first argument is true for a SQL backup, the opposite of the checkbox,
 					// which is ticked for app-data backups.
-					new DatabaseServices().EditTask(ChkIsBackupFromGartevel.IsChecked == false, this.TaskID, taskTitle, this.NameServer, this.UserName, this.Password, selectedDatabases, lstDestionation,
+					new DatabaseServices().EditTask(ChkIsBackupFromGartevel.IsChecked == false, this.TaskID, taskTitle, this.NameServer, this.UserName, this.Password, selectedDatabases, lstDestination,
 						sourceGartevel6Path, destinationGartevel6Path, chkSendToServer==true, chkSendToEmail == true, chkSendToTelegram == true, chkSchedule == true, TimeControl.GetTime(), isSendSms.GetValueOrDefault());
 					csGartevelMessageBox.Show("وظیفه ویرایش شد", "", MessageBoxButton.OK);
 				}
@@ -1146,16 +1146,16 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				FolderBrowserDialogEx F = new FolderBrowserDialogEx();
-				F.Description = "انتخاب مسیر";
-				F.ShowNewFolderButton = true;
-				F.ShowEditBox = true;
-				F.ShowFullPathInEditBox = true;
-				F.RootFolder = Environment.SpecialFolder.MyComputer;
+				FolderBrowserDialogEx folderDialog = new FolderBrowserDialogEx();
+				folderDialog.Description = "انتخاب مسیر";
+				folderDialog.ShowNewFolderButton = true;
+				folderDialog.ShowEditBox = true;
+				folderDialog.ShowFullPathInEditBox = true;
+				folderDialog.RootFolder = Environment.SpecialFolder.MyComputer;
 				SelectPath = null;
-				if (F.ShowDialog() !=System.Windows.Forms.DialogResult.Cancel)
+				if (folderDialog.ShowDialog() !=System.Windows.Forms.DialogResult.Cancel)
 				{
-					SelectPath = F.SelectedPath;
+					SelectPath = folderDialog.SelectedPath;
 				}
 				if (!string.IsNullOrEmpty(SelectPath))
 				{
@@ -1163,7 +1163,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 					// A path that begins with a backslash is a network share, so credentials are
 					// asked for and the server name is cut from between the leading two
 					// backslashes and the next one, for example "\\srv\share" gives "srv".
-					if (F.SelectedPath.StartsWith("\\"))
+					if (folderDialog.SelectedPath.StartsWith("\\"))
 					{
 						win.ShowDialog();
 						if (win.Completed)
@@ -1171,7 +1171,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 							lsbAddress.Items.Add(new DestinationModel()
 							{
 								SelectedPath = SelectPath,
-								ServerName = F.SelectedPath.Substring(2, F.SelectedPath.Substring(2).IndexOf('\\')),
+								ServerName = folderDialog.SelectedPath.Substring(2, folderDialog.SelectedPath.Substring(2).IndexOf('\\')),
 								UserName = win.txtUserName.Text,
 								Password = win.txtPassword.Text,
 							});
@@ -1322,7 +1322,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 				Password = txbPassword.Text.Trim()
 			};
 			var taskTitle = txbTaskName.Text.Trim();
-			var nameserevr = txbServerName.Text.Trim();
+			var serverName = txbServerName.Text.Trim();
 			var chkSendToServer = chkWouldYouWantSendTOServer.IsChecked;
 			var chkSendToTelegram = chkWouldYouWantSendTOTelegtram.IsChecked;
 			var chkSendToEmail = chkWouldYouWantSendTOEmail.IsChecked;
@@ -1331,7 +1331,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 
 			#region تعریف متغیر نهایی
 			List<DatabaseModel> selectedDatabases = null;
-			List<DestinationModel> lstDestionation = null;
+			List<DestinationModel> lstDestination = null;
 
 			if (this.lstAllInstance.Items.Count > 0)
 			{
@@ -1349,7 +1349,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 				selectedDatabases = new List<DatabaseModel>();
 			}
 
-			lstDestionation = lsbAddress.Items.Count > 0 ? lsbAddress.Items.Cast<DestinationModel>().ToList() : new List<DestinationModel>();
+			lstDestination = lsbAddress.Items.Count > 0 ? lsbAddress.Items.Cast<DestinationModel>().ToList() : new List<DestinationModel>();
 
 
 			#endregion
@@ -1361,7 +1361,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 
 			// The first argument here is the checkbox value itself, while btnSave_Click passes its
 			// negation for the same parameter.
-			new DatabaseServices().EditTask(ChkIsBackupFromGartevel.IsChecked.GetValueOrDefault(), this.TaskID, taskTitle, nameserevr, this.UserName, this.Password, selectedDatabases, lstDestionation,
+			new DatabaseServices().EditTask(ChkIsBackupFromGartevel.IsChecked.GetValueOrDefault(), this.TaskID, taskTitle, serverName, this.UserName, this.Password, selectedDatabases, lstDestination,
 					sourceGartevel6Path, destinationGartevel6Path, chkSendToServer==true, chkSendToEmail==true, chkSendToTelegram==true, chkSchedule == true, TimeControl.GetTime(),isSendSms);
 
 		}

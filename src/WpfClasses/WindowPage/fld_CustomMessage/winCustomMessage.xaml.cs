@@ -209,14 +209,14 @@ namespace JallaTia.WpfClasses.WindowPage.fld_CustomMessage
         /// <summary>
         /// Writes the same text and token to every task from GetAllTasks, with one save per task. A
         /// failed save does not stop the loop, so the remaining tasks are still written and the
-        /// window stays open with a failure message. With no tasks Sucses stays true and success is
+        /// window stays open with a failure message. With no tasks success stays true and success is
         /// shown.
         /// </summary>
         private void btnSaveAll_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                var Sucses = true;
+                var success = true;
                 if (!String.IsNullOrEmpty(txtView.Text))
                 {
                     var Tasks=new DatabaseServices().GetAllTasks();
@@ -225,7 +225,7 @@ namespace JallaTia.WpfClasses.WindowPage.fld_CustomMessage
                         if (new DatabaseServices().SaveCustomMessage(txtView.Text, txtToken.Text, task.TaskID)) { }
                         else
                         {
-                            Sucses = false;
+                            success = false;
                         }
                     }
                 }
@@ -234,7 +234,7 @@ namespace JallaTia.WpfClasses.WindowPage.fld_CustomMessage
                     MessageBox.Show("متن پیام خالی است ");
                     return;
                 }
-                if (Sucses)
+                if (success)
                 {
                     MessageBox.Show("قالب پیام برای تمامی وظایف با موفقیت ذخیره شد");
                     this.Close();
