@@ -324,7 +324,7 @@ namespace JallaTia.Classes
                 // The password is logged as asterisks, so the real value never reaches the
                 // developer log.
                 LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(IsBackupFromSql, taskId, taskName, serverName, userName, "****", databaseList, AddressList, SourcePathGartevel6, DestinationPathGartevel6,
-            SendToServer,HasSchedule,ScheduleTime), null, 279, "EditTask"); }));
+            SendToServer,HasSchedule,ScheduleTime)); }));
                 // A scheduled task is refused without a time. This keeps FindScheduleBackup, which
                 // filters on both HasSchedule and a non-null ScheduleTime, from seeing
                 // half-configured tasks.
@@ -623,7 +623,7 @@ namespace JallaTia.Classes
             HistoryModel historyModel = new HistoryModel();
             try
             {
-                Application.Current.Dispatcher.Invoke(new Action(() => { LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 554, "GetLastIDAddDateFromLog"); }));
+                Application.Current.Dispatcher.Invoke(new Action(() => { LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args()); }));
                 string path = ConstantVariable.PathDBLog;
                 if (File.Exists(path) == false)
                 {
@@ -938,7 +938,7 @@ namespace JallaTia.Classes
             List<TaskModel> TaskModelList = new List<TaskModel>();
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 881, "FindScheduleBackup");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
 
                 // Only tasks that have a schedule and a stored time are returned, which matches
                 // the check EditTask enforces before saving.

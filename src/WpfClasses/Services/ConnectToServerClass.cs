@@ -21,7 +21,7 @@ namespace JallaTia.WpfClasses.Services
                 builder.Password = Password ?? string.Empty;
                 string connectionString = builder.ConnectionString;
                 // The password is masked in the log call; only server and user name are recorded.
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(ServerName, UserName, "***"), null, 18, "IsValidServer");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(ServerName, UserName, "***"));
 
                 // The connection is closed after the query, so a successful check gives it back
                 // to the pool.

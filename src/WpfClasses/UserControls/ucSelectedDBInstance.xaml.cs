@@ -63,7 +63,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 66, "chkSendToserver_Checked");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 if (new NetworkClass().IsConnectNetwork())
                 {
                     if (this._FreeVersionversion == true)
@@ -101,7 +101,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 95, "chkSendToserver_Unchecked");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 chkSendToserver.IsChecked = false;
                 SendServer = false;
                 chkSendSMS.IsChecked = false;
@@ -168,7 +168,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 162, "chkSendToTelegram_Unchecked");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 if (this._FreeVersionversion == true)
                 csGartevelMessageBox.Show(" .ابتدا از منوی تنظیمات،به تلگرام متصل شوید", "", MessageBoxButton.OK);
                 else
@@ -191,7 +191,7 @@ namespace JallaTia.WpfClasses.UserControls
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(), null, 185, "chkSendToEmail_Checked");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 if (new NetworkClass().IsConnectNetwork())
                 {
                     if (this._FreeVersionversion == true)

@@ -26,7 +26,7 @@ namespace JallaTia.WpfClasses.WindowPage
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(new object[0]), null, 131, "txtPhoneNumber_PreviewExecuted");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
 
                 if (e.Command == ApplicationCommands.Copy ||
                      e.Command == ApplicationCommands.Cut ||

@@ -62,7 +62,7 @@ namespace JallaTia.WpfClasses.WindowPage
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(new object[0]), null, 46, "txbSelectTellNumber_PreviewTextInput");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 Regex regex = new Regex("[^0-9]+");
                 e.Handled = regex.IsMatch(e.Text);
             }
@@ -109,7 +109,7 @@ namespace JallaTia.WpfClasses.WindowPage
         {
             try
             {
-                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args(new object[0]), null, 94, "txbSelectTellNumber_PreviewExecuted");
+                LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
 
                 if (e.Command == ApplicationCommands.Copy ||
                      e.Command == ApplicationCommands.Cut ||

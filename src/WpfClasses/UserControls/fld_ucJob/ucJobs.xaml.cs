@@ -83,7 +83,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 			{
 				// The password is replaced with asterisks before logging so it never reaches the
 				// log.
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(IsBackupfromsql, _taskId, servernameCon, usernameCon, "****", DatabaseNames, DestinationName, SourcePathAppBackup, DestinationPathAppBackup, taskTitle, HasSchedule, ScheduleTime, SendTOServer), null, 69, "LoaducJobs");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(IsBackupfromsql, _taskId, servernameCon, usernameCon, "****", DatabaseNames, DestinationName, SourcePathAppBackup, DestinationPathAppBackup, taskTitle, HasSchedule, ScheduleTime, SendTOServer));
 				TaskID = _taskId;
 				if (IsBackupfromsql)
 				{
@@ -408,7 +408,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 344, "MenuDeletePath_Click_1");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 				if (lsbAddress.SelectedItems.Count > 0)
 				{
 					// Only the single SelectedItem is removed, even if several items are selected.
@@ -1220,7 +1220,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1379, "ChkIsBackupFromGartevel_Checked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				grdBackupfromGartevel6.Visibility = Visibility.Visible;
 
@@ -1370,7 +1370,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1494, "ChkIsBackupFromGartevel_Unchecked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 
 				grdBackupfromGartevel6.Visibility = Visibility.Collapsed;
@@ -1493,7 +1493,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1595, "chkUseSchedule_Unchecked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 
 				dkpSelectedTime.Children.Clear();
@@ -1551,7 +1551,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1676, "chkWouldYouWantSendTOEmail_Checked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				if (new NetworkClass().IsConnectNetwork())
 				{
@@ -1596,7 +1596,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1712, "chkWouldYouWantSendTOTelegtram_Checked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				if (new NetworkClass().IsConnectNetwork())
 				{
@@ -1644,7 +1644,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1747, "ChkWouldYouWantSendTOServer_OnUnchecked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				if (new NetworkClass().IsConnectNetwork())
 				{
@@ -1679,7 +1679,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1776, "ChkWouldYouWantSendTOEmail_OnUnchecked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				if (new NetworkClass().IsConnectNetwork())
 				{
@@ -1722,7 +1722,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 		{
 			try
 			{
-				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args(), null, 1808, "ChkWouldYouWantSendTOTelegtram_OnUnchecked");
+				LogsDeveloperManagmentClass.CreateLogEvents("",LogsDeveloperManagmentClass.Args());
 
 				if (new NetworkClass().IsConnectNetwork())
 				{
